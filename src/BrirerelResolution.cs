@@ -1,0 +1,59 @@
+using UnityEngine;
+
+public class BrirerelResolution
+{
+    public readonly int width;
+    public readonly int height;
+    public readonly string text;
+    public BrirerelResolution(int width, int height)
+    {
+        this.width = width;
+        this.height = height;
+        int ratio = Ggt(width, height);
+        string ratioText = "";
+        if (ratio > 1)
+        {
+            ratioText = " (" + (width / ratio) + ":" + (height / ratio) + ")";
+        }
+        text = width + "x" + height + ratioText;
+    }
+    public int Ggt(int a, int b)
+    {
+        if (a == 0)
+        {
+            return Mathf.Abs(b);
+        }
+        if (b == 0)
+        {
+            return Mathf.Abs(a);
+        }
+        do
+        {
+            int helper = a % b;
+            a = b;
+            b = helper;
+        }
+        while (b != 0);
+        return Mathf.Abs(a);
+    }
+
+    public override bool Equals(object obj)
+    {
+        if (obj == null)
+        {
+            return false;
+        }
+
+        BrirerelResolution resol = obj as BrirerelResolution;
+        if ((object)resol == null)
+        {
+            return false;
+        }
+
+        return (resol.width == width) && (resol.height == height);
+    }
+    public bool Equals(BrirerelResolution other)
+    {
+        return (object)other != null && other.width == width && other.height == height;
+    }
+}
