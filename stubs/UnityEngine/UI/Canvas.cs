@@ -1,0 +1,49 @@
+// Stands in for the Unity engine: Canvas, CanvasGroup and RectOffset (values are held; nothing is drawn).
+namespace UnityEngine
+{
+    public sealed class Canvas : Behaviour
+    {
+        // Nothing is laid out, so there is nothing to bring up to date.
+        public static void ForceUpdateCanvases()
+        {
+        }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        float m_Alpha = 1f;
+        bool m_Interactable = true;
+        bool m_BlocksRaycasts = true;
+        bool m_IgnoreParentGroups;
+
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
+        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
+    }
+
+    [System.Serializable]
+    public class RectOffset
+    {
+        int m_Left;
+        int m_Right;
+        int m_Top;
+        int m_Bottom;
+
+        public RectOffset() { }
+
+        public RectOffset(int left, int right, int top, int bottom)
+        {
+            m_Left = left;
+            m_Right = right;
+            m_Top = top;
+            m_Bottom = bottom;
+        }
+
+        public int left { get { return m_Left; } set { m_Left = value; } }
+        public int right { get { return m_Right; } set { m_Right = value; } }
+        public int top { get { return m_Top; } set { m_Top = value; } }
+        public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
+        public int vertical { get { return m_Top + m_Bottom; } }
+    }
+}
