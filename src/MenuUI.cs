@@ -687,7 +687,7 @@ public class MenuUI:MonoBehaviour
                 ws += " requiresMailAddresses=" + EmbedStr(DataModule.allOfflineItems[i].requiresMailAddresses);
                 ws += " company=" + EmbedStr(DataModule.allOfflineItems[i].company);
                 ws += " purchase=" + EmbedStr(DataModule.allOfflineItems[i].canPurchase);
-                ws += " version=" + EmbedStr(DataModule.allOfflineItems[i].version);
+                ws += " Version=" + EmbedStr(DataModule.allOfflineItems[i].version);
                 if (DataModule.allOfflineItems[i].toolkit == "1")
                 {
                     ws += " Toolkit=" + EmbedStr("1");

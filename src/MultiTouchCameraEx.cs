@@ -72,7 +72,7 @@ public class MultiTouchCameraEx : MonoBehaviour
     // Initialize the screen
     void Start()
     {
-        if (GLB.renderMode == GLB.RenderMethod.Forward)
+        if (GLB.renderMode == GLB.BELVAVAN_RenderMode.MatCap)
         {
             light.SetActive(false);
         }
