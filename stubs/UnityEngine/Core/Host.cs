@@ -188,15 +188,17 @@ namespace UnityEngine
                     return;
                 }
             // A row made from a prefab: the first active, interactable button in the row whose Text shows the target.
+            bool row = false;
             foreach (GameObject go in Engine.AllInHierarchyOrder())
             {
                 if (!go.activeInHierarchy) continue;
                 Text text = go.GetComponent<Text>();
-                if (text == null || !text.isActiveAndEnabled || text.text != target) continue;
-                for (Transform row = go.transform; (object)row != null; row = row.m_Parent)
+                if (text == null || !text.isActiveAndEnabled || text.text.Trim() != target) continue;
+                for (Transform t = go.transform; (object)t != null; t = t.m_Parent)
                 {
-                    Button[] buttons = row.GetComponentsInChildren<Button>();
+                    Button[] buttons = t.GetComponentsInChildren<Button>();
                     if (buttons.Length == 0) continue;
+                    row = true;
                     foreach (Button b in buttons)
                         if (b.isActiveAndEnabled && b.IsInteractable())
                         {
@@ -206,7 +208,8 @@ namespace UnityEngine
                     break;
                 }
             }
-            Console.Out.WriteLine("click: " + (matches.Count == 0 ? "no active object or row text '" + target + "'" : "'" + target + "' has no Button"));
+            if (row) Console.Out.WriteLine("click: the row showing '" + target + "' has no interactable button");
+            else Console.Out.WriteLine("click: " + (matches.Count == 0 ? "no active object or row text '" + target + "'" : "'" + target + "' has no Button"));
         }
 
         static void ClickObject(GameObject go, string target)
@@ -261,9 +264,8 @@ namespace UnityEngine
                 }
                 else if (c is MeshFilter mf && mf.sharedMesh != null)
                     line.Append(" | Mesh " + mf.sharedMesh.vertexCount + " vertices " + mf.sharedMesh.m_Triangles.Length / 3 + " triangles");
-                else if (c is Renderer renderer)
-                    foreach (Material m in renderer.sharedMaterials)
-                        if (m != null) line.Append(" | Material " + Quote(m.name) + " #" + ColorUtility.ToHtmlStringRGBA(m.color));
+                else if (c is Renderer renderer && renderer.sharedMaterial != null)
+                    line.Append(" | Material " + Quote(renderer.sharedMaterial.name) + " #" + ColorUtility.ToHtmlStringRGBA(renderer.sharedMaterial.color));
             }
             Console.Out.WriteLine(line.ToString());
             foreach (Transform child in go.transform.m_Children)

@@ -1,0 +1,132 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// Every test shares the one engine state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// A player run as the program joins it: a private home folder, the two scenes registered, typed commands.
+public sealed class PlayerRun : IDisposable
+{
+	public readonly string Home = Path.Combine(Path.GetTempPath(), "catalogue-test-" + Guid.NewGuid().ToString("N"));
+
+	public PlayerRun()
+	{
+		Directory.CreateDirectory(Home);
+		Environment.SetEnvironmentVariable("HOME", Home);
+	}
+
+	public string Documents { get { return Path.Combine(Home, "Documents"); } }
+
+	// Runs the player on these commands in this process and gives what it printed.
+	public string Play(params string[] commands)
+	{
+		Environment.SetEnvironmentVariable("HOME", Home);
+		Host.Reset();
+		Host.RegisterScene(0, MenuScene.Build);
+		Host.RegisterScene(1, ModelScene.Build);
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			Host.Run(new StringReader(string.Join("\n", commands) + "\n"));
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return output.ToString();
+	}
+
+	// Runs the built player as its own process, with start options.
+	public string PlayProcess(string[] options, params string[] commands)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+		foreach (string option in options)
+			start.ArgumentList.Add(option);
+		start.Environment["HOME"] = Home;
+		using (Process process = Process.Start(start))
+		{
+			process.StandardInput.Write(string.Join("\n", commands) + "\n");
+			process.StandardInput.Close();
+			string output = process.StandardOutput.ReadToEnd();
+			process.WaitForExit();
+			return output;
+		}
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		try { Directory.Delete(Home, true); } catch (IOException) { }
+	}
+}
+
+// The catalogue server stand-in, started on a free port over a copy of its sample catalogue.
+public sealed class CatalogServer : IDisposable
+{
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), "catalogue-server-" + Guid.NewGuid().ToString("N"));
+	public readonly string Url;
+	readonly Process process;
+
+	public CatalogServer()
+	{
+		Copy(Path.Combine(ProjectFolder(), "stubs", "server", "catalog"), Folder);
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Url = "http://127.0.0.1:" + port;
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
+		start.ArgumentList.Add(port.ToString());
+		start.ArgumentList.Add(Folder);
+		process = Process.Start(start);
+		string line;
+		while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("Listening"))
+		{
+		}
+		process.OutputDataReceived += delegate { };
+		process.BeginOutputReadLine();
+	}
+
+	public static string ProjectFolder()
+	{
+		string folder = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(folder, "Assembly-CSharp.csproj")))
+			folder = Path.GetDirectoryName(folder);
+		return folder;
+	}
+
+	static void Copy(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		foreach (string file in Directory.GetFiles(from))
+			File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+		foreach (string folder in Directory.GetDirectories(from))
+			Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
+	}
+
+	static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+
+	public string Get(string pathAndQuery)
+	{
+		return http.GetStringAsync(Url + pathAndQuery).Result;
+	}
+
+	public void Dispose() { http.Dispose(); }
+	}
+
+	public void Dispose()
+	{
+		try { process.Kill(); process.WaitForExit(); } catch (InvalidOperationException) { }
+		try { Directory.Delete(Folder, true); } catch (IOException) { }
+	}
+}
