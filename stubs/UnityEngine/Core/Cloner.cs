@@ -17,14 +17,6 @@ namespace UnityEngine
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.m_GameObject;
-            if ((object)source == null)
-            {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                Dictionary<Object, Object> none = new Dictionary<Object, Object>();
-                CopyFields(original, copy, none);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             bool building = Engine.s_Building;
             Engine.s_Building = true;
@@ -88,7 +80,7 @@ namespace UnityEngine
 
         static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType);
         }
 

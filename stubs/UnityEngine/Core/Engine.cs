@@ -26,7 +26,6 @@ namespace UnityEngine
         static readonly Dictionary<Tuple<Type, string>, MethodInfo[]> s_Methods = new Dictionary<Tuple<Type, string>, MethodInfo[]>();
         internal static int s_Frame;
         internal static int s_PendingScene = -1;
-        internal static int s_ActiveScene = -1;
         internal static bool s_Building;
 
         // ---- registry ----
@@ -417,7 +416,6 @@ namespace UnityEngine
                 return;
             }
             DestroyAll();
-            s_ActiveScene = index;
             s_Building = true;
             try
             {
@@ -450,7 +448,6 @@ namespace UnityEngine
             DestroyAll();
             s_Behaviours.Clear();
             s_PendingScene = -1;
-            s_ActiveScene = -1;
             s_Frame = 0;
         }
 

@@ -98,7 +98,7 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components)
                 {
                     MeshCollider mc = c as MeshCollider;
-                    if ((object)mc == null || !mc.enabled || (object)mc.sharedMesh == null || !mc.sharedMesh) continue;
+                    if ((object)mc == null || !mc.sharedMesh) continue;
                     Mesh mesh = mc.sharedMesh;
                     Transform t = go.m_Transform;
                     float enter;
@@ -190,16 +190,6 @@ namespace UnityEngine
                 m_Triangles = (int[])t.Clone();
                 RecalculateBounds();
             }
-        }
-
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            m_Normals = new Vector3[0];
-            m_Tangents = new Vector4[0];
-            m_UV = new Vector2[0];
-            m_Triangles = new int[0];
-            m_Bounds = new Bounds();
         }
 
         public void RecalculateBounds()
@@ -325,48 +315,29 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material[] m_Materials = new Material[0];
+        Material m_Material;
 
-        public bool enabled { get; set; } = true;
+        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 
-        public Material sharedMaterial
-        {
-            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
-        }
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); } }
-
-        // Reading gives this renderer its own copies ("Name (Instance)") of the materials it shares.
+        // Reading gives this renderer its own copy ("Name (Instance)") of a material it shares.
         public Material material
-        {
-            get { return m_Materials.Length > 0 ? Own(0) : null; }
-            set { sharedMaterial = value; if (value != null) value.m_Owner = this; }
-        }
-        public Material[] materials
         {
             get
             {
-                for (int i = 0; i < m_Materials.Length; i++) Own(i);
-                return (Material[])m_Materials.Clone();
+                if (m_Material != null && m_Material.m_Owner != this)
+                {
+                    Material copy = new Material(m_Material);
+                    copy.name = m_Material.name + " (Instance)";
+                    copy.m_Owner = this;
+                    m_Material = copy;
+                }
+                return m_Material;
             }
             set
             {
-                sharedMaterials = value;
-                foreach (Material m in m_Materials) if (m != null) m.m_Owner = this;
+                m_Material = value;
+                if (value != null) value.m_Owner = this;
             }
-        }
-
-        Material Own(int i)
-        {
-            Material m = m_Materials[i];
-            if (m != null && m.m_Owner != this)
-            {
-                m = new Material(m);
-                m.name = m_Materials[i].name + " (Instance)";
-                m.m_Owner = this;
-                m_Materials[i] = m;
-            }
-            return m;
         }
 
         // World-space box around the mesh's bounds.
@@ -392,10 +363,7 @@ namespace UnityEngine
 
     public sealed class MeshRenderer : Renderer { }
 
-    public class Collider : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Collider : Component { }
 
     [Flags]
     public enum MeshColliderCookingOptions { None = 0, CookForFasterSimulation = 2, EnableMeshCleaning = 4, WeldColocatedVertices = 8 }

@@ -219,7 +219,7 @@ namespace UnityEngine
         {
             angle %= 360f;
             if (angle < 0f) angle += 360f;
-            return angle >= 360f ? 0f : angle;
+            return angle >= 360f ? 0f : angle + 0f; // + 0f turns -0 into 0
         }
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)

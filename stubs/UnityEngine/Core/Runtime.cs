@@ -58,28 +58,29 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Tapped = new HashSet<KeyCode>();
         static float s_Wheel;
+        static bool s_Reset;
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static bool anyKey { get { return s_Held.Count > 0; } }
+        public static bool anyKey { get { return !s_Reset && s_Held.Count > 0; } }
         public static int touchCount { get { return 0; } }
 
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static bool GetMouseButton(int button) { return s_Held.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return s_Down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return s_Up.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
-        public static bool GetKey(string name) { return s_Held.Contains(KeyByName(name)); }
+        public static bool GetKey(KeyCode key) { return !s_Reset && s_Held.Contains(key); }
+        public static bool GetKey(string name) { return GetKey(KeyByName(name)); }
         public static bool GetKeyDown(string name) { return s_Down.Contains(KeyByName(name)); }
 
         public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? s_Wheel : 0f; }
 
+        // Everything reads as released for the rest of this frame; held keys count again from the next one.
         public static void ResetInputAxes()
         {
-            s_Held.Clear();
             s_Down.Clear();
             s_Up.Clear();
-            s_Tapped.Clear();
             s_Wheel = 0f;
+            s_Reset = true;
         }
 
         // Unity's key names ("left shift", "a", "0", "space") and KeyCode names ("LeftShift").
@@ -134,6 +135,7 @@ namespace UnityEngine
             s_Down.Clear();
             s_Up.Clear();
             s_Wheel = 0f;
+            s_Reset = false;
             foreach (KeyCode key in s_Tapped)
                 if (s_Held.Remove(key)) s_Up.Add(key);
             s_Tapped.Clear();
@@ -141,7 +143,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            ResetInputAxes();
+            s_Held.Clear();
+            s_Tapped.Clear();
+            EndFrame();
             s_MousePosition = Vector3.zero;
         }
     }
@@ -201,7 +205,8 @@ namespace UnityEngine
         static int s_TargetFrameRate = -1;
         internal static bool s_Quit;
 
-        public static event LowMemoryCallback lowMemory;
+        // This platform never reports low memory, so no handler is kept.
+        public static event LowMemoryCallback lowMemory { add { } remove { } }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
