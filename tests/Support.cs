@@ -93,8 +93,7 @@ public sealed class CatalogServer : IDisposable
 		while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("Listening"))
 		{
 		}
-		process.OutputDataReceived += delegate { };
-		process.BeginOutputReadLine();
+		new System.Threading.Thread(() => process.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
 	}
 
 	public static string ProjectFolder()
@@ -119,9 +118,6 @@ public sealed class CatalogServer : IDisposable
 	public string Get(string pathAndQuery)
 	{
 		return http.GetStringAsync(Url + pathAndQuery).Result;
-	}
-
-	public void Dispose() { http.Dispose(); }
 	}
 
 	public void Dispose()
