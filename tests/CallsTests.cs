@@ -528,13 +528,13 @@ public class CallsTests : IDisposable
 		using (PlayerRun run = Run(server))
 		{
 			run.Play("wait 1", "click Cloud", "click \"Demo Products\"", "click Pump", "click download5", "wait 3");
-			string local = Path.Combine(run.Documents, "SolmeVia", "BELVAVAN");
+			string local = DataModule.offlinePath;
 			Assert.Contains("Version=\"3\"", File.ReadAllText(Path.Combine(local, "menu.xml")));
 			// A version-3 model takes its info from 000.gz; without info.xml a version-1 reading shows no parts
 			File.Delete(Path.Combine(local, "Pump", "data", "info.xml"));
 			string output = run.PlayProcess(new string[0], "wait 1", "click Local", "click Pump", "click view4", "wait 3", "dump Canvas/Main/List");
 			Assert.DoesNotContain("info.xml", output);
-			Assert.Contains("Modelname | Text \"Centrifugal Pump CP-50\"", output);
+			Assert.True(output.Contains("Modelname | Text \"Centrifugal Pump CP-50\""), output);
 			Assert.Contains("Text | Text \"Pump Casing\"", output);
 		}
 	}
