@@ -22,8 +22,7 @@ public class CallsTests : IDisposable
 	// A run against the server with the saved demo login and the given settings.
 	static PlayerRun Run(CatalogServer server, params (string key, int value)[] settings)
 	{
-		PlayerRun run = new PlayerRun();
-		PlayerPrefs.SetString("Server", server.Url);
+		PlayerRun run = new PlayerRun(server);
 		foreach ((string key, int value) in settings)
 			PlayerPrefs.SetInt(key, value);
 		PlayerPrefs.Save();

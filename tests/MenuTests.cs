@@ -19,10 +19,6 @@ public class MenuTests
 	{
 		PlayerRun run = new PlayerRun();
 		CultureInfo.CurrentCulture = new CultureInfo(culture);
-		GLB.calledFromToolkit = false;
-		GLB.filter = "";
-		DataModule.offlineItems.Clear();
-		DataModule.allOfflineItems.Clear();
 		PlayerPrefs.SetString("Company", "Demo");
 		PlayerPrefs.SetString("User", user);
 		PlayerPrefs.SetString("Password", password);

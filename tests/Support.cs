@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -15,10 +16,20 @@ public sealed class PlayerRun : IDisposable
 {
 	public readonly string Home = Path.Combine(Path.GetTempPath(), "catalogue-test-" + Guid.NewGuid().ToString("N"));
 
-	public PlayerRun()
+	// With a server: the demo login on it saved, as the login dialog saves it.
+	public PlayerRun(CatalogServer server = null)
 	{
 		Directory.CreateDirectory(Home);
 		Environment.SetEnvironmentVariable("HOME", Home);
+		// Static state as a new process starts with it: in-process runs share it.
+		CultureInfo.CurrentCulture = new CultureInfo("en-US");
+		GLB.calledFromToolkit = false;
+		GLB.filter = "";
+		DataModule.offlineItems.Clear();
+		DataModule.allOfflineItems.Clear();
+		GLB.searchData = new SearchData();
+		if (server != null)
+			GLB.SaveLoginData("Demo", "Demo", "demo", server.Url);
 	}
 
 	public string Documents { get { return Path.Combine(Home, "Documents"); } }

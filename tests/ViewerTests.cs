@@ -20,16 +20,7 @@ public class ViewerTests
 	// A player with the demo login on the server stand-in saved, and the search state of a program start.
 	static PlayerRun Start(CatalogServer server)
 	{
-		PlayerRun run = new PlayerRun();
-		CultureInfo.CurrentCulture = new CultureInfo("en-US");
-		GLB.searchData = new SearchData();
-		GLB.calledFromToolkit = false;
-		PlayerPrefs.SetString("Company", "Demo");
-		PlayerPrefs.SetString("User", "Demo");
-		PlayerPrefs.SetString("Password", "demo");
-		PlayerPrefs.SetString("Server", server.Url);
-		PlayerPrefs.Save();
-		return run;
+		return new PlayerRun(server);
 	}
 
 	// Opens a model of the cloud catalogue from the menu with view4, then runs the commands.
