@@ -252,12 +252,13 @@ public class MenuTests
 			Assert.Equal(new[] { 3, 1024, 768, 1, 1, 1 }, new[] { "ShaderLevel", "ScreenWidth", "ScreenHeight", "Windowed", "QualitySettings", "ColliderSettings" }.Select(k => PlayerPrefs.GetInt(k, -1)));
 			Assert.Equal(1024, Screen.width);
 			Assert.False(Screen.fullScreen);
-			RestoreScreen();
+			ScreenInfo.Reset();
 
 			GLB.renderMode = GLB.BELVAVAN_RenderMode.PBR;
 			GLB.useMeshColliders = true;
 			string output = run.Play("wait 1", "dump OptionsDialog");
-			Assert.Equal("Graphics: Double sided|Window|Quality: Fast|Collision: Octree", string.Join("|", new[] { "Shader", "Fullscreen", "Quality", "Collider" }.Select(m => Texts(output, "OptionsDialog/" + m + "/Text").Single())));
+			Assert.Equal(1024, Screen.width);
+			Assert.Equal("Graphics: Double sided|1024x768 (4:3)|Window|Quality: Fast|Collision: Octree", string.Join("|", new[] { "Shader", "Resolution", "Fullscreen", "Quality", "Collider" }.Select(m => Texts(output, "OptionsDialog/" + m + "/Text").Single())));
 			Assert.Equal(GLB.BELVAVAN_RenderMode.DS, GLB.renderMode);
 			Assert.False(GLB.useMeshColliders);
 

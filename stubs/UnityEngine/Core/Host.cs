@@ -18,6 +18,7 @@ namespace UnityEngine
         public static void Run(TextReader input)
         {
             Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "", "Documents"));
+            Screen.Restore();
             SceneManager.LoadScene(0);
             Frame();
             string line;

@@ -178,14 +178,31 @@ namespace UnityEngine
             }
         }
 
+        // The player keeps the window size for its next start in its preferences, as Unity's does.
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             s_Width = width;
             s_Height = height;
             s_FullScreen = fullscreen;
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
+            PlayerPrefs.SetInt("Screenmanager Fullscreen mode", fullscreen ? 1 : 0);
         }
 
-        internal static void Reset() { SetResolution(1280, 720, false); }
+        // At the player's start: the window size of the last run.
+        internal static void Restore()
+        {
+            s_Width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280);
+            s_Height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 720);
+            s_FullScreen = PlayerPrefs.GetInt("Screenmanager Fullscreen mode", 0) == 1;
+        }
+
+        internal static void Reset()
+        {
+            s_Width = 1280;
+            s_Height = 720;
+            s_FullScreen = false;
+        }
     }
 
     public enum RuntimePlatform { WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WSAPlayerARM = 20 }
