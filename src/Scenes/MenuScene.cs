@@ -62,7 +62,7 @@ public static class MenuScene
 		// 1: the selected model
 		CanvasGroup selected = SceneKit.Group("Selected", root);
 		menu.rtSelectedPanel = selected.GetComponent<RectTransform>();
-		Button selectedButton = SceneKit.Button("SelectedButton", selected.transform, null, menu.Load);
+		Button selectedButton = SceneKit.Button("SelectedButton", selected.transform, null, null);
 		menu.selectedImage = selectedButton.image;
 		menu.rtSelectedButton = selectedButton.GetComponent<RectTransform>();
 		menu.selectedText = SceneKit.Label("Name", selected.transform, "");
