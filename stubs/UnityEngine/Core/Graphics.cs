@@ -54,8 +54,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
-        public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
         public override bool Equals(object other) { return other is Bounds b && m_Center.Equals(b.m_Center) && m_Extents.Equals(b.m_Extents); }
         public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
         public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
@@ -79,7 +77,6 @@ namespace UnityEngine
         internal Collider m_Collider;
         public Vector3 point { get; set; }
         public float distance { get; set; }
-        public Collider collider { get { return m_Collider; } }
         public Transform transform { get { return (object)m_Collider == null ? null : m_Collider.transform; } }
     }
 

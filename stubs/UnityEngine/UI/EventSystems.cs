@@ -35,7 +35,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
@@ -47,22 +47,17 @@ namespace UnityEngine.EventSystems
 
     public struct RaycastResult
     {
-        public GameObject gameObject;
     }
 
     public class EventSystem : UIBehaviour
     {
         static EventSystem s_Current;
 
-        GameObject m_CurrentSelected;
-
         public static EventSystem current { get { return s_Current; } }
 
-        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-
+        // Nothing reads the selection back.
         public void SetSelectedGameObject(GameObject selected)
         {
-            m_CurrentSelected = selected;
         }
 
         void OnEnable()

@@ -4,8 +4,7 @@ namespace UnityEngine
 {
     public enum EventType
     {
-        MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6,
-        Repaint = 7, Layout = 8, Ignore = 11, Used = 12
+        MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, Ignore = 11, Used = 12
     }
 
     public enum FocusType { Keyboard = 1, Passive = 2 }
@@ -64,7 +63,6 @@ namespace UnityEngine
     {
         public string text = "";
 
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
     }
 

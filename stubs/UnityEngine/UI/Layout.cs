@@ -1,20 +1,12 @@
-// Stands in for the Unity engine: ScrollRect, the layout components (GridLayoutGroup, ContentSizeFitter, LayoutElement),
+// Stands in for the Unity engine: ScrollRect, the layout components (GridLayoutGroup, ContentSizeFitter),
 // CanvasScaler and GraphicRaycaster. Values are held; nothing is laid out, so a raycast finds nothing.
-using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour
     {
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
-
-        ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -26,7 +18,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
+        public enum Constraint { Flexible = 0, FixedColumnCount = 1 }
 
         Vector2 m_CellSize = new Vector2(100f, 100f);
         Vector2 m_Spacing = Vector2.zero;
@@ -41,7 +33,7 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
+        public enum FitMode { Unconstrained = 0, PreferredSize = 2 }
 
         FitMode m_VerticalFit = FitMode.Unconstrained;
 
@@ -57,10 +49,6 @@ namespace UnityEngine.UI
             if (rect != null && text != null)
                 rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, text.preferredHeight);
         }
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
     }
 
     public class CanvasScaler : UIBehaviour

@@ -20,7 +20,6 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequest m_WebRequest;
 
-        public UnityWebRequest webRequest { get { return m_WebRequest; } }
         public override bool isDone { get { return m_WebRequest.isDone; } }
     }
 

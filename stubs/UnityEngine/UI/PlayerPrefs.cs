@@ -30,13 +30,6 @@ namespace UnityEngine
             return s_Values;
         }
 
-        // For tests that simulate a restart: the values are read from the file again at the next use.
-        internal static void Reload()
-        {
-            s_Values = null;
-            s_LoadedFrom = null;
-        }
-
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }

@@ -201,27 +201,19 @@ namespace UnityEngine.UI
         {
             string m_Text;
 
-            public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
-
             public string text { get { return m_Text; } set { m_Text = value; } }
         }
-
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int> { }
 
         Text m_CaptionText;
         Text m_ItemText;
         List<OptionData> m_Options = new List<OptionData>();
         int m_Value;
-        DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; } }
         public Text itemText { get { return m_ItemText; } set { m_ItemText = value; } }
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-        // Kept within the options; a change shows the option's text in the caption and raises onValueChanged.
+        // Kept within the options; a change shows the option's text in the caption.
         public int value
         {
             get { return m_Value; }
@@ -231,7 +223,6 @@ namespace UnityEngine.UI
                     return;
                 m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
                 RefreshShownValue();
-                m_OnValueChanged.Invoke(m_Value);
             }
         }
 
@@ -276,15 +267,9 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float> { }
-
         float m_Value;
-        ScrollEvent m_OnValueChanged = new ScrollEvent();
 
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        // Kept within 0..1; a change raises onValueChanged.
+        // Kept within 0..1.
         public float value
         {
             get { return m_Value; }
@@ -294,7 +279,6 @@ namespace UnityEngine.UI
                 if (m_Value == newValue)
                     return;
                 m_Value = newValue;
-                m_OnValueChanged.Invoke(newValue);
             }
         }
     }

@@ -24,11 +24,6 @@ namespace UnityEngine
 
         public Font() { }
 
-        public Font(string name)
-        {
-            this.name = name;
-        }
-
         internal static int Advance(int size)
         {
             return Mathf.RoundToInt(size * 0.5f);

@@ -1,10 +1,9 @@
 // Stands in for the Unity engine: Texture, Texture2D (PNG/JPEG decoded with StbImageSharp, PNG encoded with StbImageWriteSharp), Sprite, TextAsset.
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -81,11 +80,6 @@ namespace UnityEngine
             return stream.ToArray();
         }
 
-        public Color32[] GetPixels32()
-        {
-            return (Color32[])m_Pixels.Clone();
-        }
-
         public void SetPixels32(Color32[] colors)
         {
             m_Pixels = (Color32[])colors.Clone();
@@ -98,16 +92,13 @@ namespace UnityEngine
     public class Sprite : Object
     {
         internal Texture2D m_Texture;
-        internal Rect m_Rect;
 
         public Texture2D texture { get { return m_Texture; } }
-        public Rect rect { get { return m_Rect; } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             Sprite sprite = new Sprite();
             sprite.m_Texture = texture;
-            sprite.m_Rect = rect;
             return sprite;
         }
     }
@@ -116,14 +107,6 @@ namespace UnityEngine
     {
         byte[] m_Bytes;
 
-        public TextAsset() : this("") { }
-
-        public TextAsset(string text)
-        {
-            m_Bytes = Encoding.UTF8.GetBytes(text);
-        }
-
-        public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
         public byte[] bytes { get { return m_Bytes; } }
     }
 }
