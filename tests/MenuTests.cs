@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static PlayerOutput;
 
 // The catalogue menu (scene 0), jobs 1-12, run through the player against the server stand-in, and the rules they
 // rest on: the catalogue JSON and menu.xml in DataModule, the start options, DownloadManagerEx's queue, MenuTree.
@@ -58,20 +59,10 @@ public class MenuTests
 	}
 
 	// What each dump printed, in order.
-	static string[] Dumps(string output)
-	{
-		return Regex.Split(output, @"^clipboard: .*$", RegexOptions.Multiline);
-	}
-
 	// The captions of the grid items in a dump, with the size of their picture.
 	static string Grid(string dump)
 	{
 		return string.Join("|", Regex.Matches(dump, "Content/Button\\d{3} \\| RawImage \\S+ texture (\\S+) .*\\n.*Text \"(.*)\"").Select(m => m.Groups[2].Value + " " + m.Groups[1].Value));
-	}
-
-	static List<string> Texts(string output, string pathEnd)
-	{
-		return Regex.Matches(output, "^/[^|\n]*" + Regex.Escape(pathEnd) + " \\| Text \"(.*)\"\r?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
 	}
 
 	static string Prefs(PlayerRun run)

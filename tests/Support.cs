@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -77,6 +80,22 @@ public sealed class PlayerRun : IDisposable
 	{
 		Host.Reset();
 		try { Directory.Delete(Home, true); } catch (IOException) { }
+	}
+}
+
+// What a player run printed.
+public static class PlayerOutput
+{
+	// The output cut at each dump's closing clipboard line.
+	public static string[] Dumps(string output)
+	{
+		return Regex.Split(output, @"^clipboard: .*$", RegexOptions.Multiline);
+	}
+
+	// The texts shown by the objects whose path ends with pathEnd, in dump order.
+	public static List<string> Texts(string output, string pathEnd)
+	{
+		return Regex.Matches(output, "^/[^|\n]*" + Regex.Escape(pathEnd) + " \\| Text \"(.*)\"\r?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
 	}
 }
 

@@ -11,6 +11,7 @@ using SuperTreeView;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static PlayerOutput;
 
 // The model viewer (scene 1), jobs 13-23, run through the player against the server stand-in.
 public class ViewerTests
@@ -52,17 +53,6 @@ public class ViewerTests
 	}
 
 	// What each dump printed, in order.
-	static string[] Dumps(string output)
-	{
-		return Regex.Split(output, @"^clipboard: .*$", RegexOptions.Multiline);
-	}
-
-	// The texts shown by the objects whose path ends with pathEnd, in dump order.
-	static List<string> Texts(string output, string pathEnd)
-	{
-		return Regex.Matches(output, "^/[^|\n]*" + Regex.Escape(pathEnd) + " \\| Text \"(.*)\"\r?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
-	}
-
 	static Color IconColor(int row)
 	{
 		return GameObject.Find(Rows + "Button" + row.ToString("d6") + "/Toggle").GetComponent<Image>().color;
