@@ -22,7 +22,7 @@ public class AnimateAlpha : MonoBehaviour
 
         if (t >= 0.5f)
         {
-            img.color = new Color(1, 1, 1, 0.6f - t);
+            img.color = new Color(1, 1, 1, 1.1f - t);
         }
         else
         {

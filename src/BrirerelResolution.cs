@@ -56,4 +56,8 @@ public class BrirerelResolution
     {
         return (object)other != null && other.width == width && other.height == height;
     }
+    public override int GetHashCode()
+    {
+        return width * 31 + height;
+    }
 }

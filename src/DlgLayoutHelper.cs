@@ -197,11 +197,7 @@ public class DlgLayoutHelper : MonoBehaviour
 
 		// button row
 		float d = ctlHeight*5;
-		float offset = -(d * (rtButtons.Length / 2f));
-        if (rtButtons.Length % 2 == 1)
-        {
-            offset += d / 2;
-        }
+		float offset = -(d * (rtButtons.Length / 2f)) + d / 2;
         for (int i = 0; i < rtButtons.Length; i++)
 		{
 			rtButtons[i].sizeDelta = new Vector2(d - ctlHeight, ctlHeight);

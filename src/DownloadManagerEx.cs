@@ -136,8 +136,6 @@ public class DownloadManagerEx : MonoBehaviour {
 			//
 			// Get from Cache
 			//
-			if (Application.platform == RuntimePlatform.WindowsPlayer)
-				url = url.Replace (" ", "%20");
 			if (directFile) {
 				// read from disk
 				byte[] bytes = File.ReadAllBytes (url);
@@ -149,6 +147,8 @@ public class DownloadManagerEx : MonoBehaviour {
 				}
 				doNotDownload = true;
 			}
+			if (Application.platform == RuntimePlatform.WindowsPlayer)
+				url = url.Replace (" ", "%20");
 			url = "file:///" + url;
 		} else {
 			//

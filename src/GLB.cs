@@ -174,7 +174,7 @@ public static class GLB
 		}
 		string text2 = "";
 		singleModel = false;
-		if (flag)
+		if (flag && filter.Contains("/"))
 		{
 			// The last segment is the model, the one before it is the model server, and the rest
 			// is kept as a prefix. "a/b/srv/m" gives "a/b/srv/m/data" and "a/b/srv/m/documents".
@@ -317,9 +317,9 @@ public static class GLB
 
 	public static string UnEscapeURL(string url)
 	{
-		url = UnityWebRequest.UnEscapeURL(url);
-		// Turns any '+' left after unescaping into a space.
+		// Turns each '+' into a space before unescaping, so that an escaped plus (%2B) stays a plus.
 		url = url.Replace("+", " ");
+		url = UnityWebRequest.UnEscapeURL(url);
 		return url;
 	}
 
@@ -344,10 +344,11 @@ public static class GLB
 		// Null and empty input return unchanged.
 		if (!string.IsNullOrEmpty(text))
 		{
-			text = text.Replace("&amp;", "&");
 			text = text.Replace("&quot;", "\"");
 			text = text.Replace("&gt;", ">");
 			text = text.Replace("&lt;", "<");
+			// '&' goes last so that an escaped entity such as "&amp;lt;" stays "&lt;".
+			text = text.Replace("&amp;", "&");
 		}
 		return text;
 	}
@@ -357,12 +358,12 @@ public static class GLB
 		int length = t.text.Length;
 		float num = 0f;
 		// Relies on the cached generator holding the current text; each character has four
-		// vertices, so character 2 reads vertex 11.
+		// vertices, upper left first, so character 2 spans vertices 8 and 9.
 		UIVertex[] verticesArray = t.cachedTextGenerator.GetVerticesArray();
 		for (int i = 0; i < length; i++)
 		{
-			int num2 = i * 4 + 3;
-			num += verticesArray[num2].position.x;
+			int num2 = i * 4;
+			num += verticesArray[num2 + 1].position.x - verticesArray[num2].position.x;
 		}
 		return num;
 	}

@@ -473,11 +473,11 @@ public class MenuUI:MonoBehaviour
             {
                 string url = GLB.loginData.server + "/Unity/publish_model.php";
                 url += "?CompanyName=" + GLB.EscapeURL(GLB.loginData.company.ToLower());
-                url += "&ModelFolder=" + uploadModelFolder;
+                url += "&ModelFolder=" + GLB.EscapeURL(uploadModelFolder);
                 url += "&ModelName=" + GLB.EscapeURL(uploadModelName);
-                url += "&ImageName=" + uploadImageName;
+                url += "&ImageName=" + GLB.EscapeURL(uploadImageName);
                 url += "&UserName=" + GLB.EscapeURL(GLB.loginData.user);
-                url += "&Version=" + uploadModelVersion;
+                url += "&Version=" + GLB.EscapeURL(uploadModelVersion);
                 downloadManager.DownloadFile(this.gameObject, "ModelUpdated", url, false);
                 Debug.Log(url);
             }
@@ -489,6 +489,12 @@ public class MenuUI:MonoBehaviour
         Debug.Log(wd.error);
         Debug.Log(wd.text);
         okAction = 0;
+        if (!string.IsNullOrEmpty(wd.error))
+        {
+            ShowMessage(wd.error);
+            AllowInput(true);
+            return;
+        }
         timedMessage.Show(LNG.Get("MNU_UPLOAD_COMPLETE", ""), 3f);
         AllowInput(true);
         AddCloud();
@@ -757,8 +763,9 @@ public class MenuUI:MonoBehaviour
         string url = GLB.loginData.server + "/Unity/check_credentials.php";
         url += "?company=" + GLB.EscapeURL(GLB.loginData.company);
         url += "&user=" + GLB.EscapeURL(GLB.loginData.user);
-        url += "&password=" + GLB.EscapeURL(GLB.loginData.password);
-        downloadManager.DownloadFile(this.gameObject, "GetCredentials", url, false);
+        WWWForm form = new WWWForm();
+        form.AddField("password", GLB.loginData.password);
+        downloadManager.DownloadFile(this.gameObject, "GetCredentials", url, form);
     }
 
     public void GetCredentials(WebData wd)
@@ -815,8 +822,9 @@ public class MenuUI:MonoBehaviour
         string url = GLB.loginData.server + "/Unity/sppme.php";
         url += "?company=" + GLB.EscapeURL(GLB.loginData.company);
         url += "&user=" + GLB.EscapeURL(GLB.loginData.user);
-        url += "&password=" + GLB.EscapeURL(GLB.loginData.password);
-        downloadManager.DownloadFile(this.gameObject, "GetOnlineData", url, false);
+        WWWForm form = new WWWForm();
+        form.AddField("password", GLB.loginData.password);
+        downloadManager.DownloadFile(this.gameObject, "GetOnlineData", url, form);
     }
 
     public void DeleteModel(WebData wd)

@@ -233,7 +233,7 @@ public static class ScreenInfo
             CharacterInfo _info;
             if(font.GetCharacterInfo(c, out _info))
             {
-                _width += _info.maxX;
+                _width += _info.advance;
             }
         }
         return _width;

@@ -219,6 +219,25 @@ public class CallsTests : IDisposable
 		CharacterInfo character;
 		text.font.GetCharacterInfo('a', out character, 20);
 		Assert.Equal(3 * character.advance, GLB.CalculateLengthOfMessage(text));
+		// The width of a shown text: its characters' widths
+		text.text = "abcde";
+		Assert.Equal(5 * character.advance, GLB.GetTextWidth(text));
+	}
+
+	// A fading image: up from 0.1 to 0.6 in the first half second, back down to 0.1 in the second.
+	[Fact]
+	public void Helpers_AnimateAlpha()
+	{
+		AnimateAlpha fade = new GameObject("Fade").AddComponent<AnimateAlpha>();
+		fade.img = fade.gameObject.AddComponent<Image>();
+		List<float> alphas = new List<float>();
+		for (float time = 0; time < 1; time += Time.deltaTime)
+		{
+			Host.Frame();
+			alphas.Add(fade.img.color.a);
+		}
+		Assert.All(alphas, a => Assert.InRange(a, 0.1f, 0.6f));
+		Assert.True(alphas.Max() > 0.55f && alphas.Last() < 0.15f, string.Join(" ", alphas));
 	}
 
 	[Fact]

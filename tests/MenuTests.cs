@@ -136,7 +136,8 @@ public class MenuTests
 	}
 
 	// The start option rules: "toolkit" in any case, quotes around a project name, DirectLoad splits model server and
-	// model off its address and replaces the project filter; an argument that is Base64 of something else is no option.
+	// model off its address and replaces the project filter, and a bare name opens no model but the menu; an argument
+	// that is Base64 of something else is no option.
 	[Fact]
 	public void StartOptionRules()
 	{
@@ -146,12 +147,15 @@ public class MenuTests
 			AddLocal(run, server, "GearUnit", "Mine", Item("My Unit", "Mine"), Item("Alpha Unit", "Mine", "Projectname=\"Alpha\""));
 			string upper = run.PlayProcess(new[] { "VE9PTEtJVA==", "Projectname=\"Alpha\"" }, "wait 1", "click Local", "dump Canvas");
 			string other = run.PlayProcess(new[] { "dG9vbGtpdHM=" }, "wait 1", "click Local", "dump Canvas");
+			string bare = run.PlayProcess(new[] { "DirectLoad=Pump" }, "wait 1", "dump Toolbar");
 			string direct = run.PlayProcess(new[] { "Projectname=Alpha", "DirectLoad=\"" + server.Url + "/company/demo/Pump\"" }, "wait 2", "dump");
 
 			Assert.Contains("upload7", upper);
 			Assert.Equal("Alpha Unit 64x48", Grid(upper));
 			Assert.DoesNotContain("upload7", other);
 			Assert.Equal("My Unit 64x48", Grid(other));
+			Assert.Contains("/Canvas/Toolbar/home0/Text | Text \"Home\"", bare);
+			Assert.DoesNotContain("Exception", bare);
 			Assert.Contains("/ModelManager/Pump/000001/Mesh1", direct);
 			string prefs = Prefs(run);
 			Assert.Contains("s\tPath\t" + server.Url + "/company/demo/Pump/data\n", prefs);
@@ -189,8 +193,9 @@ public class MenuTests
 		}
 	}
 
-	// Job 4: the dialog shows the saved login; a wrong password is saved and told; a valid admin login reloads with
-	// its catalogue; Cancel keeps the saved values; Demo saves the demo login (the run ends before its reload).
+	// Job 4: the dialog shows the saved login; a wrong password is saved and told, and no address carries it; a valid
+	// admin login reloads with its catalogue; Cancel keeps the saved values; Demo saves the demo login (the run ends
+	// before its reload).
 	[Fact]
 	public void LogIn()
 	{
@@ -201,6 +206,8 @@ public class MenuTests
 				"click LoginDialog/OK", "dump TimedMessage/Window/Text", "dump TimedMessage/Window/Text", "wait 1");
 			Assert.Equal(new[] { "Demo", "Demo", "demo", server.Url }, Regex.Matches(output, "\\| InputField \"(.*)\"").Select(m => m.Groups[1].Value));
 			Assert.Contains("Could not verify current credentials (no data)!", output);
+			Assert.Contains("check_credentials.php?company=Demo&user=Admin\n", output);
+			Assert.DoesNotContain("password=", output);
 			Assert.Equal("wrong", PlayerPrefs.GetString("Password", ""));
 			Assert.Null(DataModule.credentials);
 			Assert.False(DataModule.isAdmin);
@@ -323,6 +330,10 @@ public class MenuTests
 			string[] dumps = Dumps(run.Play("wait 1", "click Local", "click \"My Unit\"", "click delete6", "dump DeleteDialog", "click DeleteDialog/Cancel", "dump Grid",
 				"click delete6", "click DeleteDialog/OK", "wait 0.5", "dump Grid", "dump TimedMessage/Window/Text", "click Cloud", "click \"Wall Bracket\"", "dump Toolbar/delete6"));
 			Assert.Contains("/Canvas/DeleteDialog | CanvasGroup alpha 1", dumps[0]);
+			// The two buttons stand either side of the centre.
+			float ok = GameObject.Find("DeleteDialog/OK").GetComponent<RectTransform>().anchoredPosition.x;
+			Assert.True(ok < 0);
+			Assert.Equal(-ok, GameObject.Find("DeleteDialog/Cancel").GetComponent<RectTransform>().anchoredPosition.x);
 			Assert.Equal("My Unit 64x48", Grid(dumps[1]));
 			Assert.Equal("", Grid(dumps[2]));
 			Assert.Equal("Model My Unit has been removed!", Texts(dumps[3], "Text").Single());

@@ -16,15 +16,18 @@ public class ServerTests
 		return web;
 	}
 
-	static string Login(string company, string user, string password)
+	// A login call as the menu makes it: company and user in the query, the password in the form.
+	static UnityWebRequest Login(CatalogServer server, string script, string company, string user, string password)
 	{
-		return "?company=" + UnityWebRequest.EscapeURL(company) + "&user=" + UnityWebRequest.EscapeURL(user) + "&password=" + UnityWebRequest.EscapeURL(password);
+		WWWForm form = new WWWForm();
+		form.AddField("password", password);
+		return Call(server, "/Unity/" + script + "?company=" + UnityWebRequest.EscapeURL(company) + "&user=" + UnityWebRequest.EscapeURL(user), form);
 	}
 
 	// The catalogue as the menu reads it; true when the account is an admin.
 	static bool ReadCatalogue(CatalogServer server, string user, string password)
 	{
-		UnityWebRequest web = Call(server, "/Unity/sppme.php" + Login("Demo", user, password));
+		UnityWebRequest web = Login(server, "sppme.php", "Demo", user, password);
 		Assert.Null(web.error);
 		Assert.True(DataModule.ParseJSON(web.downloadHandler.text, true));
 		return DataModule.isAdmin;
@@ -41,12 +44,12 @@ public class ServerTests
 		using (PlayerRun run = new PlayerRun())
 		using (CatalogServer server = new CatalogServer())
 		{
-			Assert.True(DataModule.ParseCredentials(Call(server, "/Unity/check_credentials.php" + Login("demo", "Demo", "demo")).downloadHandler.text));
+			Assert.True(DataModule.ParseCredentials(Login(server, "check_credentials.php", "demo", "Demo", "demo").downloadHandler.text));
 			Assert.Equal("Demo", DataModule.credentials.company);
 			Assert.False(DataModule.credentials.isAdmin);
-			Assert.True(DataModule.ParseCredentials(Call(server, "/Unity/check_credentials.php" + Login("Demo", "Admin", "admin")).downloadHandler.text));
+			Assert.True(DataModule.ParseCredentials(Login(server, "check_credentials.php", "Demo", "Admin", "admin").downloadHandler.text));
 			Assert.True(DataModule.credentials.isAdmin);
-			UnityWebRequest refused = Call(server, "/Unity/check_credentials.php" + Login("Demo", "Demo", "wrong"));
+			UnityWebRequest refused = Login(server, "check_credentials.php", "Demo", "Demo", "wrong");
 			Assert.Null(refused.error);
 			Assert.Equal("[]", refused.downloadHandler.text);
 
@@ -56,7 +59,7 @@ public class ServerTests
 			Assert.Equal(Listed("Demo Products").node_id, Listed("Pump").parent_id);
 			Assert.Equal("company/demo/GearUnit", Listed("Gear Unit").path);
 			Assert.True(ReadCatalogue(server, "Admin", "admin"));
-			Assert.False(Call(server, "/Unity/sppme.php" + Login("Demo", "Demo", "wrong")).downloadHandler.text.StartsWith("["));
+			Assert.False(Login(server, "sppme.php", "Demo", "Demo", "wrong").downloadHandler.text.StartsWith("["));
 		}
 	}
 

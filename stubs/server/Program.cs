@@ -14,8 +14,8 @@
 // Company folders are named in lower case; a company from a request is lowercased for its folder, and compared
 // with accounts without case. Entry paths are relative to the catalogue folder ("company/demo/GearUnit").
 // Endpoints:
-//   GET  /Unity/check_credentials.php?company&user&password   [account] when it matches, [] otherwise
-//   GET  /Unity/sppme.php?company&user&password               the company's catalogue with "admin", or a text
+//   POST /Unity/check_credentials.php?company&user (password)  [account] when it matches, [] otherwise
+//   POST /Unity/sppme.php?company&user (password)              the company's catalogue with "admin", or a text
 //   POST /Unity/upload_file.php (CompanyFolder, FilePath, theFile) stores company/<CompanyFolder>/<FilePath>
 //   GET  /Unity/publish_model.php?CompanyName&ModelFolder&ModelName&ImageName&UserName&Version
 //                                                             adds or updates the flat entry company/<c>/<folder>
@@ -83,11 +83,11 @@ public static class Program
 			Reply reply;
 			if (path == "/Unity/check_credentials.php")
 			{
-				reply = CheckCredentials(q["company"], q["user"], q["password"]);
+				reply = CheckCredentials(q["company"], q["user"], ReadForm(request).Get("password"));
 			}
 			else if (path == "/Unity/sppme.php")
 			{
-				reply = Catalogue(q["company"], q["user"], q["password"]);
+				reply = Catalogue(q["company"], q["user"], ReadForm(request).Get("password"));
 			}
 			else if (path == "/Unity/upload_file.php" && request.HttpMethod == "POST")
 			{
