@@ -264,9 +264,9 @@ public static class BELVAVAN_bin
 	public static void BufferToSceneEnd()
 	{
 		int elapsed = Environment.TickCount - tc;
-		// Elapsed time is in milliseconds and the division is integer, e.g. 1,000,000 bytes over
-		// 400 ms gives 2500. Zero elapsed falls back to the length to avoid dividing by zero.
-		float bytesRate = elapsed == 0 ? buffer.Length : buffer.Length / elapsed;
+		// Elapsed time is in milliseconds, e.g. 1,000,000 bytes over 400 ms gives 2500000.
+		// Zero elapsed falls back to the length to avoid dividing by zero.
+		float bytesRate = elapsed == 0 ? buffer.Length : buffer.Length * 1000f / elapsed;
 		Debug.Log("Bytes per second = " + bytesRate.ToString("f2") + ", large meshes = " + largeMeshes.ToString() + ", normal calculations = " + sumNormals.ToString());
 		breader.Close();
 		memoryStream.Close();
@@ -387,7 +387,6 @@ public static class BELVAVAN_bin
 		
 		curGameObject = new GameObject();
 		curGameObject.name = objectName;
-		curGameObject.transform.localScale = scale;
 		if (parentName.Length > 0)
 		{
 			try
@@ -411,6 +410,8 @@ public static class BELVAVAN_bin
 			curGameObject.transform.position = position;
 			curGameObject.transform.rotation = addRotation * ConvertRotation(quaternion.x, quaternion.y, quaternion.z);
 		}
+		// Set after parenting, which keeps the world scale.
+		curGameObject.transform.localScale = scale;
 		// The first transform record becomes the root that the next load destroys.
 		if (rootGameObject == null) rootGameObject = curGameObject;
 	}
@@ -456,6 +457,7 @@ public static class BELVAVAN_bin
 			newCld.transform.parent = curGameObject.transform;
 			newCld.transform.localRotation = Quaternion.identity;
 			newCld.transform.localPosition = Vector3.zero;
+			newCld.transform.localScale = Vector3.one;
 			
 			MeshFilter origCldmf = origCld.GetComponent<MeshFilter>();
 			if(origCldmf) //FOUND A CHILD MESH

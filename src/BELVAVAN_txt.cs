@@ -98,10 +98,11 @@ public static class BELVAVAN_txt{
                             if (fileVersion > 0){//for left-handed the coordinates are swapped (x = x, y = z, z = y), which implicates swapped signs for the inclination
                                 //Assume x = c1, y = c2, z = c3 und w = c0
                                 float tmp = curTransformRot.z;
-                                // Only y and z are exchanged; x and w keep their values and signs.
-                                // Example: (0.1, 0.2, 0.3, 0.9) becomes (0.1, 0.3, 0.2, 0.9).
-                                curTransformRot.z = curTransformRot.y;
-                                curTransformRot.y = tmp;
+                                // y and z are exchanged and x, y and z change their signs; w keeps its value.
+                                // Example: (0.1, 0.2, 0.3, 0.9) becomes (-0.1, -0.3, -0.2, 0.9).
+                                curTransformRot.z = -curTransformRot.y;
+                                curTransformRot.y = -tmp;
+                                curTransformRot.x = -curTransformRot.x;
                             }
 
                             curLine++;

@@ -148,9 +148,9 @@ public class LayoutHelper : MonoBehaviour {
 		txtOk.fontSize = fontSize;
 		txtCancel.text = LNG.Get("GUI_BACK", "Back");
 		txtCancel.fontSize = fontSize;
-		txtHide.text = LNG.Get("GUI_HIDE", "Cancel");
+		txtHide.text = LNG.Get("GUI_HIDE", "Hide");
 		txtHide.fontSize = fontSize;
-		txtShow.text = LNG.Get("GUI_SHOW", "Cancel");
+		txtShow.text = LNG.Get("GUI_SHOW", "Show");
 		txtShow.fontSize = fontSize;
 		txtSearch.text = LNG.Get("GUI_SEARCH", "Search");
 		txtSearch.fontSize = fontSize;
@@ -166,7 +166,7 @@ public class LayoutHelper : MonoBehaviour {
 
 	// this one is called whenever the model name or server versions or build are updated
 	public void ResizeList(float width) {
-		if (width > rtList.sizeDelta.x)
+		if (width < rtList.sizeDelta.x)
 			return;
 		float w = ScreenInfo.GetTextWidth (txtModelname.font, txtModelname.text);
 		if (w > width)

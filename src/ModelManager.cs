@@ -313,6 +313,7 @@ public class ModelManager : MonoBehaviour
         cadRoot = new CadRoot();
         cadChildren = new ArrayList();
         model = 1f;
+        if (checkVersion) navTxt = "";
         if (txt.Length > 0)
         {
             // Check files BOM
@@ -1370,6 +1371,12 @@ public class ModelManager : MonoBehaviour
                 }
                 UnSelect();
                 selectedId = -1;
+                if (prevSelectedImg != null)
+                {
+                    Color c = prevSelectedImg.color;
+                    c.a = 0;
+                    prevSelectedImg.color = c;
+                }
             }
             if (detailCam)
             {
@@ -1811,6 +1818,7 @@ public class ModelManager : MonoBehaviour
     //
     void OnDestroy()
     {
+        Application.lowMemory -= OnLowMemory;
     }
 
     void OnTvOK()

@@ -132,11 +132,12 @@ public class MultiTouchCameraEx : MonoBehaviour
                         // set init distance
                         if (touch1.phase == TouchPhase.Began || touch2.phase == TouchPhase.Began)
                         {
-                            initialDistance = diff;
+                            initialDistance = curDistance;
+                            initialDiff = diff;
                             initialExplosion = explosionValue;
                         }
 
-                        explosionValue = 1 - initialDistance / diff;
+                        explosionValue = 1 - initialDiff / diff;
                         explosionValue = explosionValue + initialExplosion;
                         if (explosionValue < 0)
                         {
@@ -157,6 +158,7 @@ public class MultiTouchCameraEx : MonoBehaviour
                         {
                             initialDistance = curDistance;
                             initialDiff = diff;
+                            initialExplosion = explosionValue;
                         }
                         curDistance = initialDistance * (initialDiff / diff);
                         ClampDistance();
@@ -181,8 +183,8 @@ public class MultiTouchCameraEx : MonoBehaviour
                     // rotation around z axis as direction (delta.x / pixelWidth) 
                     // Drehen um 360
                     Vector2 delta = touch1.position - touchDownPos;
-                    curRotY += delta.x / (Camera.main.pixelWidth / 360);
-                    curRotX -= delta.y / (Camera.main.pixelHeight / 360);
+                    curRotY += delta.x / (Camera.main.pixelWidth / 360f);
+                    curRotX -= delta.y / (Camera.main.pixelHeight / 360f);
                     SetPosition();
 
                     touchDownPos = touch1.position;
@@ -285,8 +287,8 @@ public class MultiTouchCameraEx : MonoBehaviour
             lastRotX = curRotX;
             lastRotY = curRotY;
             Vector2 delta = Input.mousePosition - mouseDownPos;
-            curRotY += delta.x / (Camera.main.pixelWidth / 360);
-            curRotX -= delta.y / (Camera.main.pixelHeight / 360);
+            curRotY += delta.x / (Camera.main.pixelWidth / 360f);
+            curRotX -= delta.y / (Camera.main.pixelHeight / 360f);
             SetPosition();
 
             mouseDownPos = Input.mousePosition;
@@ -334,7 +336,7 @@ public class MultiTouchCameraEx : MonoBehaviour
                 curDistance *= 0.9f;
             }
             curDistance = Mathf.Max(0.01f, curDistance);
-            minDistance = curDistance;
+            if (hitAvail) minDistance = curDistance;
             zoomSelect = false;
             rtZoomArea.sizeDelta = Vector2.zero;
             hitAvail = false;

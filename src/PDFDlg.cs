@@ -164,6 +164,10 @@ public class PDFDlg : MonoBehaviour
                 StartCoroutine("RenderPage");
                 yield return null;
             }
+            else
+            {
+                message.Show(LNG.Get("PDF_ERROR", "Could not load PDF document"), 3.0f);
+            }
         }
         else
         {

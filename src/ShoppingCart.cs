@@ -214,7 +214,8 @@ public class ShoppingCart : MonoBehaviour
         if (clone != null)
             clone.SetActive(false);
         // Show new clone
-        clone = container.transform.Find(selectedNumber).gameObject;
+        Transform found = container.transform.Find(selectedNumber);
+        clone = found != null ? found.gameObject : null;
         if (clone != null)
         {
             clone.SetActive(true);

@@ -119,6 +119,8 @@ public class TvSearch : MonoBehaviour {
 		List<string> res = new List<string>();
 		string txt = wd.text;
 		if (string.IsNullOrEmpty(wd.error)) {
+			GetTreeNodeItemData();
+			ClearIcons();
 			// Only a JSON array is read as a result list. Any other reply finishes with zero
 			// matches.
 			if (txt.StartsWith("[")) {
@@ -143,8 +145,6 @@ public class TvSearch : MonoBehaviour {
 					}
 				}
 
-				GetTreeNodeItemData();
-				ClearIcons();
 				for (int i = 0; i < res.Count; i++) {
 					for (int j = 0; j < scripts.Length; j++) {
 						if (scripts[j].Data == res[i]) {

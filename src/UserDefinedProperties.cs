@@ -100,8 +100,10 @@ using UnityEngine;
 					if( m is System.Collections.ArrayList ) {
 						list = (XMLNodeList)m;
 						isList = true;
+					} else if( m is XMLNode ) {
+						cNode = (XMLNode)m;
 					} else {
-						return m;
+						return i == nodeNames.Length - 1 ? m : null;
 					}
 				}
 			}

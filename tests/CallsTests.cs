@@ -31,7 +31,8 @@ public class CallsTests : IDisposable
 
 	// ---- job 24: model files ----
 
-	// A text model of that version: a root, two parts (Part1 with one triangle; from version 1 on, Part2 clones its mesh).
+	// A text model of that version: a root, two parts (Part1 with one triangle; from version 1 on, Part2 clones its mesh),
+	// and under the scaled Part2 a Part3 turned by 90 degrees about x.
 	static string TextModel(int version)
 	{
 		string material = version >= 2 ? "Red\n1 0 0 1\n1 0 0 1\n1" : "1 0 0 1";
@@ -40,7 +41,8 @@ public class CallsTests : IDisposable
 			"t\nModel\nPart1\n1 2 3\n0 0 0 1\n1 1 1\n" +
 			"m\n3\n1\n1\n0 0 0\n1 0 0\n0 1 0\n0 1 2\n" + material + "\n" +
 			"t\nModel\nPart2\n0 0 5\n0 0 0 1\n2 2 2\n" +
-			(version > 0 ? "r\nModel\nPart1\n" : "");
+			(version > 0 ? "r\nModel\nPart1\n" : "") +
+			"t\nPart2\nPart3\n0 0 0\n90 0 0 1\n1 1 1\n";
 	}
 
 	[Theory]
@@ -89,11 +91,18 @@ public class CallsTests : IDisposable
 			{
 				// The 'r' record copies Part1's meshes under Part2, sharing mesh and material.
 				Assert.Same(mesh, part2.Find("Mesh1R").GetComponent<MeshFilter>().sharedMesh);
+				Assert.Equal(Vector3.one, part2.Find("Mesh1R").localScale);
 				Assert.Equal(2, BELVAVAN_bin.totalMeshes);
 				Assert.Equal(1, BELVAVAN_bin.referenceMeshes);
 				Assert.True(BELVAVAN_bin.statistics["Part2"].isReference);
 			}
 			Assert.Equal(1, BELVAVAN_bin.statistics["Part1"].triangleCount);
+			// A child keeps its own scale under a scaled parent. From version 1 on the turn is mirrored with the axes:
+			// the file's y axis, turned onto its z axis, is Unity's z axis turned onto its y axis.
+			Transform part3 = part2.Find("Part3");
+			Assert.Equal(Vector3.one, part3.localScale);
+			if (version > 0)
+				Assert.True(Vector3.Distance(new Vector3(0, 1, 0), part3.localRotation * new Vector3(0, 0, 1)) < 0.0001f);
 		}
 		finally
 		{
@@ -157,11 +166,17 @@ public class CallsTests : IDisposable
 		}
 		root["parts"] = parts;
 		root["title"] = "Gear Unit";
+		XMLNode units = new XMLNode();
+		units["length"] = "mm";
+		root["units"] = units;
 		Assert.Equal("Gear Unit", root.GetValue("title"));
 		Assert.Equal("Shaft", root.GetValue("parts>1>name"));
 		Assert.Same(parts, root.GetNodeList("parts"));
 		Assert.Same(parts[2], root.GetNode("parts>2"));
 		Assert.Null(root.GetValue("missing"));
+		Assert.Equal("mm", root.GetValue("units>length"));
+		Assert.Same(units, root.GetNode("units"));
+		Assert.Null(root.GetValue("title>length"));
 		Assert.Throws<FormatException>(() => root.GetValue("parts>x>name"));
 		Assert.Equal("Bearing", (string)parts.Pop()["name"]);
 		Assert.Equal(2, parts.Count);

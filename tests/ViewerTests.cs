@@ -352,7 +352,8 @@ public class ViewerTests
 		}
 	}
 
-	// Job 20: rotate with the mouse, zoom with the wheel, explode with shift and the wheel, centre on the part, on the model.
+	// Job 20: rotate with the mouse, zoom with the wheel, explode with shift and the wheel, a zoom box, centre on the
+	// part, on the model.
 	[Fact]
 	public void Camera()
 	{
@@ -373,6 +374,11 @@ public class ViewerTests
 			Assert.True(Vector3.Distance(camera.transform.position, bb.position) > distance + 0.1f);
 			Do("key left shift down", "wheel -3", "key left shift up");
 			Assert.True(parts[0].position.x < left - 0.1f);
+			// A zoom box that hits nothing leaves the zoom range as it was.
+			Do("key left shift down", "mouse 1100 150 down", "mouse 1200 100", "mouse 1200 100 up", "key left shift up");
+			distance = Vector3.Distance(camera.transform.position, bb.position);
+			Do("wheel 1");
+			Assert.True(Vector3.Distance(camera.transform.position, bb.position) < distance - 0.1f);
 
 			Do("click \"Ball Bearing 6204\"", "click Tool012");
 			Assert.True(Vector3.Distance(bb.position, parts[2].GetComponentInChildren<MeshRenderer>().bounds.center) < 0.001f);
