@@ -58,7 +58,6 @@ public class MenuTests
 		return "<Item Name=\"" + name + "\" Image=\"" + folder + ".png\" URL=\"" + folder + "\" company=\"Demo\" " + more + " server=\"\"/>";
 	}
 
-	// What each dump printed, in order.
 	// The captions of the grid items in a dump, with the size of their picture.
 	static string Grid(string dump)
 	{

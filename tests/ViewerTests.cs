@@ -52,7 +52,6 @@ public class ViewerTests
 		return output.ToString();
 	}
 
-	// What each dump printed, in order.
 	static Color IconColor(int row)
 	{
 		return GameObject.Find(Rows + "Button" + row.ToString("d6") + "/Toggle").GetComponent<Image>().color;
