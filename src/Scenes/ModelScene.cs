@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using SuperTreeView;
 
-// Scene 1, the model viewer: the objects that its scene file would hold, built in code (design.md section 4).
+// Scene 1, the model viewer: the objects that its scene file would hold, built in code.
 public static class ModelScene
 {
 	public static void Build()
@@ -71,12 +71,12 @@ public static class ModelScene
 		toggle.gameObject.AddComponent<Button>().targetGraphic = toggle;
 		Image overlay = SceneKit.Picture("OverlayVisible", toggle.transform);
 		Image attachment = SceneKit.Picture("Attachment", toggle.transform);
-		ButtonXXX buttonXXX = listButton.AddComponent<ButtonXXX>();
-		buttonXXX.rtToggle = Rt(toggle);
-		buttonXXX.rtSelect = Rt(select);
-		buttonXXX.rtOverlay = Rt(overlay);
-		buttonXXX.rtAttachment = Rt(attachment);
-		buttonXXX.txt = SceneKit.Label("Text", listButton.transform, "");
+		ListButtonLayout listButtonLayout = listButton.AddComponent<ListButtonLayout>();
+		listButtonLayout.rtToggle = Rt(toggle);
+		listButtonLayout.rtSelect = Rt(select);
+		listButtonLayout.rtOverlay = Rt(overlay);
+		listButtonLayout.rtAttachment = Rt(attachment);
+		listButtonLayout.txt = SceneKit.Label("Text", listButton.transform, "");
 
 		GameObject propertyButton = SceneKit.Node("PropertyButton", prefabs);
 		SceneKit.Label("Text", propertyButton.transform, "");

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class ButtonXXX : MonoBehaviour
+public class ListButtonLayout : MonoBehaviour
 {
     public RectTransform rtToggle;
     public RectTransform rtSelect;
