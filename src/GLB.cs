@@ -122,17 +122,15 @@ public static class GLB
 	public static void CheckCmdLine()
 	{
 		filter = "";
-		byte[] bytes;
 		string[] commandLineArgs = System.Environment.GetCommandLineArgs();
-		string text = "";
 		if (commandLineArgs.Length > 1)
 		{
 			for (int i = 1; i < commandLineArgs.Length; i++)
 			{
-				text = commandLineArgs[i];
+				string arg = commandLineArgs[i];
 				try
 				{
-					bytes = System.Convert.FromBase64String(text);
+					byte[] bytes = System.Convert.FromBase64String(arg);
 					if (Encoding.UTF8.GetString(bytes).ToLower() == "toolkit")
 					{
 						calledFromToolkit = true;
@@ -143,9 +141,9 @@ public static class GLB
 				{
 				}
 				// "Projectname=" is 12 characters long; surrounding quotes are stripped.
-				if (text.StartsWith("Projectname="))
+				if (arg.StartsWith("Projectname="))
 				{
-					filter = text.Substring(12, text.Length - 12);
+					filter = arg.Substring(12, arg.Length - 12);
 					filter = filter.Trim('"');
 				}
 			}
@@ -156,40 +154,40 @@ public static class GLB
 			calledFromToolkit = true;
 			Debug.Log("Upload ALWAYS allowed inside editor!");
 		}
-		bool flag = false;
+		bool directLoad = false;
 		if (commandLineArgs.Length > 1)
 		{
 			// Runs after the Projectname pass, so a DirectLoad value replaces that filter; the
 			// last DirectLoad argument wins.
 			for (int j = 1; j < commandLineArgs.Length; j++)
 			{
-				text = commandLineArgs[j];
-				if (text.StartsWith("DirectLoad="))
+				string arg = commandLineArgs[j];
+				if (arg.StartsWith("DirectLoad="))
 				{
-					filter = text.Substring(11, text.Length - 11);
+					filter = arg.Substring(11, arg.Length - 11);
 					filter = filter.Trim('"');
-					flag = true;
+					directLoad = true;
 				}
 			}
 		}
-		string text2 = "";
+		string prefix = "";
 		singleModel = false;
-		if (flag && filter.Contains("/"))
+		if (directLoad && filter.Contains("/"))
 		{
 			// The last segment is the model, the one before it is the model server, and the rest
 			// is kept as a prefix. "a/b/srv/m" gives "a/b/srv/m/data" and "a/b/srv/m/documents".
-			string[] array = filter.Split('/');
-			int num = array.Length;
+			string[] tokens = filter.Split('/');
+			int tokenCount = tokens.Length;
 			Debug.Log("filter has correct count of tokens");
-			string model = array[num - 1];
-			string model_server = array[num - 2];
-			for (int k = 0; k < num - 2; k++)
+			string model = tokens[tokenCount - 1];
+			string model_server = tokens[tokenCount - 2];
+			for (int k = 0; k < tokenCount - 2; k++)
 			{
-				text2 = text2 + array[k] + "/";
+				prefix = prefix + tokens[k] + "/";
 			}
 			singleModel = true;
-			string path = text2 + model_server + "/" + model + "/data";
-			string documentsPath = text2 + model_server + "/" + model + "/documents";
+			string path = prefix + model_server + "/" + model + "/data";
+			string documentsPath = prefix + model_server + "/" + model + "/documents";
 			// Stored and saved before scene 1 loads so that scene reads this model setup. The key
 			// "ModelAdressesRequired" must keep the spelling LoadModelData reads.
 			PlayerPrefs.SetString("Path", path);
@@ -297,13 +295,8 @@ public static class GLB
 
 	public static bool ContainsBOM(byte[] data)
 	{
-		bool result = false;
 		// UTF-8 byte order mark EF BB BF; arrays shorter than three bytes give false.
-		if (data.Length >= 3 && data[0] == 239 && data[1] == 187 && data[2] == 191)
-		{
-			result = true;
-		}
-		return result;
+		return data.Length >= 3 && data[0] == 239 && data[1] == 187 && data[2] == 191;
 	}
 
 	public static string EscapeURL(string url)
@@ -325,77 +318,73 @@ public static class GLB
 
 	public static string EscapeXml(this string s)
 	{
-		string text = s;
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(s))
 		{
 			// '&' goes first so the ampersands of the entities added below are not escaped again.
 			// Null and empty input return unchanged.
-			text = text.Replace("&", "&amp;");
-			text = text.Replace("\"", "&quot;");
-			text = text.Replace(">", "&gt;");
-			text = text.Replace("<", "&lt;");
+			s = s.Replace("&", "&amp;");
+			s = s.Replace("\"", "&quot;");
+			s = s.Replace(">", "&gt;");
+			s = s.Replace("<", "&lt;");
 		}
-		return text;
+		return s;
 	}
 
 	public static string UnescapeXml(this string s)
 	{
-		string text = s;
 		// Null and empty input return unchanged.
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(s))
 		{
-			text = text.Replace("&quot;", "\"");
-			text = text.Replace("&gt;", ">");
-			text = text.Replace("&lt;", "<");
+			s = s.Replace("&quot;", "\"");
+			s = s.Replace("&gt;", ">");
+			s = s.Replace("&lt;", "<");
 			// '&' goes last so that an escaped entity such as "&amp;lt;" stays "&lt;".
-			text = text.Replace("&amp;", "&");
+			s = s.Replace("&amp;", "&");
 		}
-		return text;
+		return s;
 	}
 
 	public static float GetTextWidth(Text t)
 	{
 		int length = t.text.Length;
-		float num = 0f;
+		float width = 0f;
 		// Relies on the cached generator holding the current text; each character has four
 		// vertices, upper left first, so character 2 spans vertices 8 and 9.
 		UIVertex[] verticesArray = t.cachedTextGenerator.GetVerticesArray();
 		for (int i = 0; i < length; i++)
 		{
-			int num2 = i * 4;
-			num += verticesArray[num2 + 1].position.x - verticesArray[num2].position.x;
+			int firstVertex = i * 4;
+			width += verticesArray[firstVertex + 1].position.x - verticesArray[firstVertex].position.x;
 		}
-		return num;
+		return width;
 	}
 
 	public static int CalculateLengthOfMessage(Text t)
 	{
-		string s = t.text;
 		int fontSize = t.fontSize;
-		int num = 0;
-		CharacterInfo info = default(CharacterInfo);
-		char[] array = s.ToCharArray();
-		foreach (char c in array)
+		int length = 0;
+		CharacterInfo info;
+		foreach (char c in t.text)
 		{
 			// Measured at the Text's own font size; the result is the sum of character advances.
 			t.font.GetCharacterInfo(c, out info, fontSize);
-			num += info.advance;
+			length += info.advance;
 		}
-		return num;
+		return length;
 	}
 
 	public static string GetMemStr(int s)
 	{
 		// 1000 gives "1000", 1536 gives "1.50k", 3145728 gives "3.00m"; "f2" uses the current
 		// culture's decimal separator.
-		if ((float)s < 1024f)
+		if (s < 1024f)
 		{
 			return s.ToString();
 		}
-		if ((float)s < 1048576f)
+		if (s < 1048576f)
 		{
-			return ((float)s / 1024f).ToString("f2") + "k";
+			return (s / 1024f).ToString("f2") + "k";
 		}
-		return ((float)s / 1048576f).ToString("f2") + "m";
+		return (s / 1048576f).ToString("f2") + "m";
 	}
 }

@@ -125,11 +125,11 @@ public class TvSearch : MonoBehaviour {
 			// matches.
 			if (txt.StartsWith("[")) {
 				Debug.Log(txt);
-				JSONNode F_WG = JSON.Parse(txt);
-				int count = F_WG.Count;
+				JSONNode results = JSON.Parse(txt);
+				int count = results.Count;
 				if (count > 0) {
 					for (int i = 0; i < count; i++) {
-						string path = F_WG[i].ToJSON(0);
+						string path = results[i].ToJSON(0);
 						path = path.Replace("\"", "");
 						// Keeps the part between "data" and "info.xml". "srv/data/A/B/info.xml"
 						// becomes "/A/B/", which must equal an item's Data.
