@@ -63,7 +63,7 @@ public class MenuUI:MonoBehaviour
     int okAction = 0;
     string loadPath = "";
     public InputField[] loginFields;
-    int length;
+    int offlinePathLength;
     int filesToUpload;
     string uploadModelFolder;
     string uploadImageName;
@@ -301,9 +301,9 @@ public class MenuUI:MonoBehaviour
         GLB.loginData.company = PlayerPrefs.GetString("Company", "Demo");
         GLB.loginData.user = PlayerPrefs.GetString("User", "Demo");
         GLB.loginData.password = PlayerPrefs.GetString("Password", "demo");
-        int i = PlayerPrefs.GetInt("ShaderLevel", 2);   // PBR is the default for SPPME
+        int shaderLevel = PlayerPrefs.GetInt("ShaderLevel", 2);   // PBR is the default for SPPME
         GLB.useMeshColliders = PlayerPrefs.GetInt("ColliderSettings", 0) == 0;
-        switch (i)
+        switch (shaderLevel)
         {
             case 0:
                 GLB.renderMode = GLB.BELVAVAN_RenderMode.MatCap;
@@ -372,7 +372,7 @@ public class MenuUI:MonoBehaviour
         {
             path += "/";
         }
-        length = path.Length;
+        offlinePathLength = path.Length;
         string folder = curModelEntry.path;
         string imgName = path + folder + ".png";
         uploadImageName = folder + ".png";
@@ -421,10 +421,10 @@ public class MenuUI:MonoBehaviour
         }
         File.WriteAllLines(fn, lst.ToArray(), Encoding.ASCII);
 
-        string sFile1 = fn.Replace("\\", "/");
-        srcFiles.Add(sFile1);
+        string foldersFilePath = fn.Replace("\\", "/");
+        srcFiles.Add(foldersFilePath);
         dstFiles.Add(folder + "/" + "folders.txt");
-        Debug.Log("source=" + sFile1);
+        Debug.Log("source=" + foldersFilePath);
         Debug.Log("dest=" + folder + "/" + "folders.txt");
         AllowInput(false);
         filesToUpload = srcFiles.Count;
@@ -447,8 +447,8 @@ public class MenuUI:MonoBehaviour
         bool result = true;
         for (int i = 0; i < srcFiles.Count; i++)
         {
-            long length = new System.IO.FileInfo(srcFiles[i]).Length;
-            if (length > maxFileSize)
+            long fileSize = new System.IO.FileInfo(srcFiles[i]).Length;
+            if (fileSize > maxFileSize)
             {
                 result = false;
                 break;
@@ -508,15 +508,14 @@ public class MenuUI:MonoBehaviour
             {
                 string sd = d;
                 sd = sd.Replace("\\", "/");
-                sd = sd.Substring(length, sd.Length - length);
+                sd = sd.Substring(offlinePathLength, sd.Length - offlinePathLength);
                 dstFolders.Add(sd);
                 foreach (string sFile in Directory.GetFiles(d))
                 {
-                    string sFile1 = sFile.Replace("\\", "/");
-                    srcFiles.Add(sFile1);
-                    string sFile2;
-                    sFile2 = sFile1.Substring(length, sFile1.Length - length);
-                    dstFiles.Add(sFile2);
+                    string srcPath = sFile.Replace("\\", "/");
+                    srcFiles.Add(srcPath);
+                    string dstPath = srcPath.Substring(offlinePathLength, srcPath.Length - offlinePathLength);
+                    dstFiles.Add(dstPath);
                 }
                 DirSearch(d);
             }
@@ -1119,8 +1118,7 @@ public class MenuUI:MonoBehaviour
                                 {
                                     cd.drawingFile = df.Replace(".pdf.pdf", ".pdf");
                                     cd.orderNumber = on;
-                                    string url;
-                                    url = GLB.CombinePath(GetDocumentsPath(), cd.drawingFile);
+                                    string url = GLB.CombinePath(GetDocumentsPath(), cd.drawingFile);
                                     downloadManager.DownloadFile(this.gameObject, "StoreDownloadedDocuments", url, false);
                                 }
                             }
@@ -1376,9 +1374,9 @@ public class MenuUI:MonoBehaviour
                 selectedText.text = curModelEntry.description;
                 if (DataModule.menuTree.selected.isOnline)
                 {
-                    string pframe = curModelEntry.path.Split('/')[2];
+                    string modelFolder = curModelEntry.path.Split('/')[2];
                     loadPath = GLB.GetLoginServer();
-                    loadPath = GLB.CombinePath(loadPath, "threejs/native_brirerel.html?company=" + curModelEntry.company.ToLower() + "&model=" + pframe);
+                    loadPath = GLB.CombinePath(loadPath, "threejs/native_brirerel.html?company=" + curModelEntry.company.ToLower() + "&model=" + modelFolder);
                 }
                 rtCopyPath.gameObject.SetActive(DataModule.isAdmin && DataModule.menuTree.selected.isOnline);
                 ShowCanvasGroup(1);
