@@ -40,11 +40,10 @@ public class ModelManager : MonoBehaviour
     private ArrayList folders = new ArrayList();
     private string path;
     private string docPath;
-    private static string url = "000.gz";
+    private static string modelFileName = "000.gz";
     private CadRoot cadRoot = new CadRoot();
     private ArrayList cadChildren = new ArrayList();
-    private float
-        model = 1f;
+    private float modelScale = 1f;
     private ArrayList availDocuments = new ArrayList();
     private ArrayList cadDocuments = new ArrayList();
     private Material diffuseMaterial;
@@ -209,7 +208,7 @@ public class ModelManager : MonoBehaviour
         elapsedTime += Time.deltaTime;
         if (elapsedTime >= updateFrequency)
         {
-            fpsText = "<b>FPS:</b> " + ((((float)frames) / updateFrequency).ToString("f2"));
+            fpsText = "<b>FPS:</b> " + ((frames / updateFrequency).ToString("f2"));
             elapsedTime = 0;
             frames = 0;
             SetInfo();
@@ -296,7 +295,7 @@ public class ModelManager : MonoBehaviour
             downloadManager.DownloadFile(gameObject, "InfoDownloaded", path + "info.xml", true);
         }
         // 000.gz
-        downloadManager.DownloadFile(gameObject, "ModelDownloaded", path + url, true);
+        downloadManager.DownloadFile(gameObject, "ModelDownloaded", path + modelFileName, true);
         // documents.xml
         if (bFirst && (GLB.modelData.modelVersion != "3"))
         {
@@ -312,7 +311,7 @@ public class ModelManager : MonoBehaviour
         UserDefinedProperties.items.Clear();
         cadRoot = new CadRoot();
         cadChildren = new ArrayList();
-        model = 1f;
+        modelScale = 1f;
         if (checkVersion) navTxt = "";
         if (txt.Length > 0)
         {
@@ -388,11 +387,11 @@ public class ModelManager : MonoBehaviour
                                 {
                                     try
                                     {
-                                        model = float.Parse(atr);
+                                        modelScale = float.Parse(atr);
                                     }
                                     catch
                                     {
-                                        model = 1f;
+                                        modelScale = 1f;
                                     }
                                 }
                             }
@@ -595,7 +594,7 @@ public class ModelManager : MonoBehaviour
 
                         if ((drawingFile != "") && (orderNumber != ""))
                         {
-                            cd.drawingFile = drawingFile.Replace(".pdf.pdf", ".pdf"); ;
+                            cd.drawingFile = drawingFile.Replace(".pdf.pdf", ".pdf");
                             cd.orderNumber = orderNumber;
                             cadDocuments.Add(cd);
                         }
@@ -729,12 +728,12 @@ public class ModelManager : MonoBehaviour
                 }
                 BELVAVAN_bin.BufferToSceneBegin(BasicRotation.rotation);
                 Debug.Log("Scene begin at " + (Environment.TickCount - tick).ToString());
-                char ver;
+                char recordTag;
                 int ticks = Environment.TickCount;
-                while (BELVAVAN_bin.BufferToSceneIterate(out ver) == true)
+                while (BELVAVAN_bin.BufferToSceneIterate(out recordTag) == true)
                 {
                     instanced = BELVAVAN_bin.rootGameObject;
-                    if (ver == 'm' || ver == 'r')
+                    if (recordTag == 'm' || recordTag == 'r')
                     {
                         if ((Environment.TickCount - ticks) > 200)
                         {
@@ -755,7 +754,7 @@ public class ModelManager : MonoBehaviour
                 instanced = BELVAVAN_bin.rootGameObject;
                 SetToolbarButtons();
                 instanced.tag = "root";
-                instanced.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f) * model;
+                instanced.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f) * modelScale;
                 CenterModel(false);
                 BELVAVAN_mat.Init();
                 if (GLB.modelData.modelVersion == "3")
@@ -1158,11 +1157,11 @@ public class ModelManager : MonoBehaviour
     {
         Bounds inBounds = new Bounds();
         Bounds outBounds = new Bounds();
-        bool instanced = false;
+        bool hasBounds = false;
         foreach (MeshRenderer renderer in t.GetComponentsInChildren<MeshRenderer>())
         {
             inBounds = renderer.bounds;
-            if (instanced == true)
+            if (hasBounds == true)
             {
                 outBounds.Encapsulate(inBounds.min);
                 outBounds.Encapsulate(inBounds.max);
@@ -1171,7 +1170,7 @@ public class ModelManager : MonoBehaviour
             {
                 outBounds.min = new Vector3(inBounds.min.x, inBounds.min.y, inBounds.min.z);
                 outBounds.max = new Vector3(inBounds.max.x, inBounds.max.y, inBounds.max.z);
-                instanced = true;
+                hasBounds = true;
             }
         }
         return outBounds;
@@ -1418,8 +1417,7 @@ public class ModelManager : MonoBehaviour
                 try
                 {
                     selectedId = findId;
-                    float height = 1f - (1f / elements.Length) * selectedId;
-                    scrollbar.value = height;
+                    scrollbar.value = 1f - (1f / elements.Length) * selectedId;
                 }
                 catch
                 {
@@ -1701,8 +1699,7 @@ public class ModelManager : MonoBehaviour
         //
         // Navigation (Menu)
         //
-        bool temp = (hasNavigationData && inputAllowed);
-        toolbarButtons[3].interactable = temp;
+        toolbarButtons[3].interactable = (hasNavigationData && inputAllowed);
         //
         // Attachments
         //
@@ -1715,10 +1712,8 @@ public class ModelManager : MonoBehaviour
         //
         // shopping cart
         //
-        bool bState = ((selectedId != -1) && ((cadChildren[selectedId] as CadChild).isBuyPart.ToLower() == "yes")) && inputAllowed;
-        toolbarButtons[8].interactable = bState;
-        bState = ((shoppingCart.items.Count > 0) && inputAllowed);
-        toolbarButtons[9].interactable = bState;
+        toolbarButtons[8].interactable = ((selectedId != -1) && ((cadChildren[selectedId] as CadChild).isBuyPart.ToLower() == "yes")) && inputAllowed;
+        toolbarButtons[9].interactable = ((shoppingCart.items.Count > 0) && inputAllowed);
         //
         // Center model
         //
