@@ -342,11 +342,9 @@ public static class BELVAVAN_bin
 		// A length of zero or less leaves fileXML as the previous load set it.
 		int bytesToRead = breader.ReadInt32();offset += 4;
 
-		byte[] chars = null;
 		if(bytesToRead>0)
 		{
-		chars = breader.ReadBytes(bytesToRead);
-		fileXML = enc.GetString(chars);
+		fileXML = enc.GetString(breader.ReadBytes(bytesToRead));
 		offset += bytesToRead;
 		
 		}
@@ -444,7 +442,6 @@ public static class BELVAVAN_bin
 		if (other != null)
 		{
 		 //child
-			string rootName = "";
 			ChildInfo ci;
 		// Copies each direct child of the referenced object under curGameObject, sharing its mesh
 		// and material. A transform record must come first to set curGameObject.
@@ -494,12 +491,11 @@ public static class BELVAVAN_bin
 			sharedCount++;
 		}//end foreach
 		objectName = curGameObject.name;
-		rootName = other.name;
 		
 		// The referenced object is the parent of its meshes, so its name is the key ReadMesh used.
 		// A missing key or an already-added objectName throws, and the caller's catch stops
 		// parsing.
-		ci = statistics[rootName];
+		ci = statistics[other.name];
 		ci.isReference = true;
 		statistics.Add(objectName, ci);
 		// Cloned geometry counts in the totals, and the reference counters hold just that shared

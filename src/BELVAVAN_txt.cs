@@ -59,7 +59,7 @@ public static class BELVAVAN_txt{
                 BinaryWriter bw = new BinaryWriter(outStream);
                 byte[] bInline;
 
-                string curTransformName="",curMeshName="", curTransformName2="";
+                string curTransformName="",curMeshName="", subMeshParentName="";
                 Vector_3 curTransformPos = new Vector_3(0, 0, 0);
                 Vector_4 curTransformRot = new Vector_4(0, 0, 0, 1);
                 Vector_3 curTransformScale = new Vector_3(1, 1, 1);
@@ -85,7 +85,7 @@ public static class BELVAVAN_txt{
                             // Resetting here makes the next "m" records take this transform's mesh
                             // name as their parent name.
                             subMeshCount = 0;
-                            string tagName = lines[curLine];
+                            string parentName = lines[curLine];
                             curLine++;
                             curMeshName = lines[curLine];
                             curLine++;
@@ -113,7 +113,7 @@ public static class BELVAVAN_txt{
                             // Record: 't', name, mesh name, then 10 floats: position xyz, rotation
                             // xyzw, scale xyz.
                             bw.Write('t');                            
-                            bInline = encoding.GetBytes(tagName);
+                            bInline = encoding.GetBytes(parentName);
                             bw.Write(bInline.Length);
                             bw.Write(bInline);
                             bInline = encoding.GetBytes(curMeshName);
@@ -135,12 +135,12 @@ public static class BELVAVAN_txt{
                             if (subMeshCount == 0){
                                 // Taken only on the first sub-mesh, so every sub-mesh of one
                                 // transform shares the same parent name. Before any "t" it is "".
-                                curTransformName2 = curMeshName;                                
+                                subMeshParentName = curMeshName;                                
                             }                            
                             // The first mesh after a "t" is "Mesh1", the next is "Mesh2".
                             curTransformName = "Mesh" + (subMeshCount + 1).ToString();
                             bw.Write('t'); //Additional Transform per sub-mesh
-                            bInline = encoding.GetBytes(curTransformName2);
+                            bInline = encoding.GetBytes(subMeshParentName);
                             bw.Write(bInline.Length);
                             bw.Write(bInline);
                             bInline = encoding.GetBytes(curTransformName);

@@ -229,7 +229,6 @@ public class MultiTouchCameraEx : MonoBehaviour
     //
     void HandleMouse(float deltaTime)
     {
-        float wheel;
         if (Input.GetKey(KeyCode.Mouse0) || Input.GetAxis("Mouse ScrollWheel") != 0)
         {
             m_PointerEventData = new PointerEventData(m_EventSystem);
@@ -259,8 +258,7 @@ public class MultiTouchCameraEx : MonoBehaviour
             }
             else
             {
-                wheel = Input.GetAxis("Mouse ScrollWheel") * deltaTime * zoomSpeed;
-                SetZoom(wheel);
+                SetZoom(Input.GetAxis("Mouse ScrollWheel") * deltaTime * zoomSpeed);
 
             }
         }
@@ -503,10 +501,10 @@ public class MultiTouchCameraEx : MonoBehaviour
     {
         int startTime = Environment.TickCount;
         Bounds bounds = GetBoundingBox(modelRoot.transform);
-        float sizeX = Mathf.Max(bounds.size.x, bounds.size.y);
-        sizeX = Mathf.Max(sizeX, bounds.size.z);
+        float maxSize = Mathf.Max(bounds.size.x, bounds.size.y);
+        maxSize = Mathf.Max(maxSize, bounds.size.z);
         selections.Clear();
-        boundsTree = new BoundsOctree<GameObject>(sizeX, bounds.center, sizeX / 50, 1.2F);
+        boundsTree = new BoundsOctree<GameObject>(maxSize, bounds.center, maxSize / 50, 1.2F);
         foreach (Transform o in modelRoot.transform)
         {
             foreach (Transform t in o.transform)
@@ -580,7 +578,7 @@ public class MultiTouchCameraEx : MonoBehaviour
         else
         {
             List<GameObject> collisions = new List<GameObject>();
-            boundsTree.GetColliding(collisions, ray, Mathf.Infinity);
+            boundsTree.GetColliding(collisions, ray, rayDistance);
             if (collisions.Count > 0)
             {
                 selections.Clear();

@@ -27,7 +27,7 @@ public class ShoppingCart : MonoBehaviour
     private GameObject clone;
     private Bounds bounds;
     private float distance;
-    private float elapsedTime;
+    private float rotationAngle;
     private List<GameObject> itemBtns = new List<GameObject>();
     public GameObject rowPrefab;
     public GridLayoutGroup glgList;
@@ -38,9 +38,9 @@ public class ShoppingCart : MonoBehaviour
     {
         if (clone != null)
         {
-            elapsedTime += Time.deltaTime * angleSpeed;
+            rotationAngle += Time.deltaTime * angleSpeed;
             cam.transform.position = bounds.center;
-            cam.transform.rotation = Quaternion.Euler(45, elapsedTime, 0);
+            cam.transform.rotation = Quaternion.Euler(45, rotationAngle, 0);
             cam.transform.position -= cam.transform.forward * distance;
         }
         orderBtn.interactable = items.Count > 0;
@@ -327,11 +327,11 @@ public class ShoppingCart : MonoBehaviour
             MeshFilter filter = elementInfo.renderers[i].gameObject.GetComponent<MeshFilter>();
             filterChild.mesh = filter.mesh;
             objChild.layer = 9;
-            MeshRenderer rendererParent = elementInfo.renderers[i];
-            if (rendererParent)
+            MeshRenderer sourceRenderer = elementInfo.renderers[i];
+            if (sourceRenderer)
             {
                 MeshRenderer rendererChild = objChild.AddComponent<MeshRenderer>();
-                rendererChild.material = new Material(rendererParent.material);
+                rendererChild.material = new Material(sourceRenderer.material);
                 rendererChild.material.CopyPropertiesFromMaterial(elementInfo.materials[i].materialORG);
             }
         }
@@ -386,12 +386,11 @@ public class ShoppingCart : MonoBehaviour
         Bounds bound = new Bounds();
         Bounds totBounds = new Bounds();
         bool foundBounds = false;
-        Object[] objects = t.GetComponentsInChildren<Renderer>();
+        Renderer[] objects = t.GetComponentsInChildren<Renderer>();
         // Check Meshes
-        objects = objects as Object[];
         for (int j = 0; j < objects.Length; ++j)
         {
-            bound = ((Renderer)objects[j]).bounds;
+            bound = objects[j].bounds;
             if (foundBounds)
             {
                 totBounds.Encapsulate(bound.min);
@@ -415,7 +414,7 @@ public class ShoppingCart : MonoBehaviour
         cam.orthographicSize = distance / 1.4f;
         distance = Mathf.Max(0.01f, distance);
         cam.nearClipPlane = 0.01f;
-        elapsedTime = 0;
+        rotationAngle = 0;
     }
 
     public void DialogOk()
@@ -514,7 +513,7 @@ public class ShoppingCart : MonoBehaviour
 
     private string[] ItemToArray(CartItem item)
     {
-        return new string[]{item.count.ToString(),
+        return new string[]{item.count,
             item.number, item.description,
             item.volume, item.weight};
     }
