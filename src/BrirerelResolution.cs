@@ -9,11 +9,11 @@ public class BrirerelResolution
     {
         this.width = width;
         this.height = height;
-        int ratio = Ggt(width, height);
+        int gcd = Ggt(width, height);
         string ratioText = "";
-        if (ratio > 1)
+        if (gcd > 1)
         {
-            ratioText = " (" + (width / ratio) + ":" + (height / ratio) + ")";
+            ratioText = " (" + (width / gcd) + ":" + (height / gcd) + ")";
         }
         text = width + "x" + height + ratioText;
     }
@@ -45,7 +45,7 @@ public class BrirerelResolution
         }
 
         BrirerelResolution resol = obj as BrirerelResolution;
-        if ((object)resol == null)
+        if (resol == null)
         {
             return false;
         }
@@ -54,7 +54,7 @@ public class BrirerelResolution
     }
     public bool Equals(BrirerelResolution other)
     {
-        return (object)other != null && other.width == width && other.height == height;
+        return other != null && other.width == width && other.height == height;
     }
     public override int GetHashCode()
     {

@@ -46,8 +46,8 @@ public class LayoutHelper : MonoBehaviour {
 	public Text txtShow;
 	public RectTransform rtTvMenu;
 	public RectTransform rtSearchInput;
-	public Text rtSearchInputText;
-	public Text rtSearchPromptText;
+	public Text txtSearchInput;
+	public Text txtSearchPrompt;
 
 	[Header("Property View")]
 	public RectTransform rtPropertyListScrollView;
@@ -154,9 +154,9 @@ public class LayoutHelper : MonoBehaviour {
 		txtShow.fontSize = fontSize;
 		txtSearch.text = LNG.Get("GUI_SEARCH", "Search");
 		txtSearch.fontSize = fontSize;
-		rtSearchInputText.fontSize = fontSize;
-		rtSearchPromptText.fontSize = fontSize;
-		rtSearchPromptText.text = LNG.Get("SEARCH_PROMPT", "Search value");
+		txtSearchInput.fontSize = fontSize;
+		txtSearchPrompt.fontSize = fontSize;
+		txtSearchPrompt.text = LNG.Get("SEARCH_PROMPT", "Search value");
 
 		// disable the MainMenu Button for single models
 		if (GLB.singleModel) {

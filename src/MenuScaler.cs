@@ -51,7 +51,7 @@ public class MenuScaler : MonoBehaviour
 	{        
         txtMenuText.text = LNG.Get(menuKeys[menuItemIdx], menuKeys[menuItemIdx]);
 
-		if ((messageReceiver)) {
+		if (messageReceiver) {
             // Calls the method named methodPrefix with the index, and methodPrefix + "Text" with
             // the chosen key. No error is raised if the receiver lacks them.
             messageReceiver.SendMessage(methodPrefix, menuItemIdx, SendMessageOptions.DontRequireReceiver);

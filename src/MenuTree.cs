@@ -24,10 +24,10 @@ public class MenuTree
         LNG.Init();
 
         if (root == null) {
-            root = new MenuNode(null, "root", MenuNodeType.structure, 0, null, "<folder>", null, false);
+            root = new MenuNode(null, "root", MenuNodeType.structure, ROOT, null, "<folder>", null, false);
             root.expanded = true;
-            cloud = new MenuNode(root, "Cloud", MenuNodeType.structure, 1, folderTexture, "<folder>", null, true);
-            local = new MenuNode(root, LNG.Get("MNU_OFFLINE", "Local"), MenuNodeType.structure, 2, folderTexture, "<folder>", null, false);
+            cloud = new MenuNode(root, "Cloud", MenuNodeType.structure, CLOUD, folderTexture, "<folder>", null, true);
+            local = new MenuNode(root, LNG.Get("MNU_OFFLINE", "Local"), MenuNodeType.structure, LOCAL, folderTexture, "<folder>", null, false);
             globalItems.Add(root);
             globalItems.Add(cloud);
             globalItems.Add(local);

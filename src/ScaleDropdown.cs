@@ -21,13 +21,13 @@ public class ScaleDropdown : MonoBehaviour
         txtMenuText.text = menuItems[menuItemIdx];
         Debug.Log(txtMenuText.text);
         ScreenInfo.Init();
-        float minFactor = ScreenInfo.GetCtlHeight() / 30;
-        Debug.Log(minFactor);
-        rtMenuPanel.sizeDelta = new Vector2(rtMenuPanel.sizeDelta.x * minFactor, rtMenuPanel.sizeDelta.y * minFactor);
-        rtMenuPrev.sizeDelta = new Vector2(rtMenuPrev.sizeDelta.x * minFactor, rtMenuPrev.sizeDelta.y * minFactor);
-        rtMenuPrev.anchoredPosition = new Vector2(rtMenuPrev.anchoredPosition.x * minFactor, rtMenuPrev.anchoredPosition.y * minFactor);
-        rtMenuNext.sizeDelta = new Vector2(rtMenuNext.sizeDelta.x * minFactor, rtMenuNext.sizeDelta.y * minFactor);
-        rtMenuNext.anchoredPosition = new Vector2(rtMenuNext.anchoredPosition.x * minFactor, rtMenuNext.anchoredPosition.y * minFactor);
+        float scaleFactor = ScreenInfo.GetCtlHeight() / 30;
+        Debug.Log(scaleFactor);
+        rtMenuPanel.sizeDelta = new Vector2(rtMenuPanel.sizeDelta.x * scaleFactor, rtMenuPanel.sizeDelta.y * scaleFactor);
+        rtMenuPrev.sizeDelta = new Vector2(rtMenuPrev.sizeDelta.x * scaleFactor, rtMenuPrev.sizeDelta.y * scaleFactor);
+        rtMenuPrev.anchoredPosition = new Vector2(rtMenuPrev.anchoredPosition.x * scaleFactor, rtMenuPrev.anchoredPosition.y * scaleFactor);
+        rtMenuNext.sizeDelta = new Vector2(rtMenuNext.sizeDelta.x * scaleFactor, rtMenuNext.sizeDelta.y * scaleFactor);
+        rtMenuNext.anchoredPosition = new Vector2(rtMenuNext.anchoredPosition.x * scaleFactor, rtMenuNext.anchoredPosition.y * scaleFactor);
         txtMenuText.fontSize = ScreenInfo.GetFontSize();
     }
     

@@ -118,9 +118,8 @@ using UnityEngine;
 	public class XMLNodeList: ArrayList {
 
 		public XMLNode Pop() {
-			XMLNode node = null;
 			// Throws on an empty list.
-			node = (XMLNode)this[this.Count - 1];
+			XMLNode node = (XMLNode)this[this.Count - 1];
 			// Remove deletes the first occurrence, so a node pushed twice loses its earlier entry.
 			this.Remove( node );
 			return node;

@@ -399,8 +399,8 @@ public static class ModelScene
 		layout.txtShow = Caption(showAll);
 		layout.rtTvMenu = Rt(searchMenu);
 		layout.rtSearchInput = Rt(searchInput);
-		layout.rtSearchInputText = searchInput.textComponent;
-		layout.rtSearchPromptText = (Text)searchInput.placeholder;
+		layout.txtSearchInput = searchInput.textComponent;
+		layout.txtSearchPrompt = (Text)searchInput.placeholder;
 		layout.rtPropertyListScrollView = Rt(propertyView);
 		layout.rtPropertyListContent = Rt(glgProperty);
 		layout.glgProperty = glgProperty;

@@ -72,7 +72,7 @@ namespace SuperTreeView
 
         public TreeViewItem CreateItem()
         {
-            GameObject go = GameObject.Instantiate(this.mPrefabObj) as GameObject;
+            GameObject go = GameObject.Instantiate(this.mPrefabObj);
 
             go.SetActive(true);
 

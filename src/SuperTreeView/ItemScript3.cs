@@ -11,8 +11,8 @@ namespace SuperTreeView
             this.mLabelText.text = txt;
             // Size the label now, not at the next layout pass, so the row copies its fresh height.
             this.mLabelText.GetComponent<ContentSizeFitter>().SetLayoutVertical();
-            float w = this.mLabelText.GetComponent<RectTransform>().rect.height;
-            this.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, w);
+            float height = this.mLabelText.GetComponent<RectTransform>().rect.height;
+            this.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
 
         }
     }
