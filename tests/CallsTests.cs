@@ -8,8 +8,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 24 and 25 (calls that code can make), and issues 3 and 4 run through the callers of the
-// plug-in stand-ins and of the project's own added classes.
+// Calls that code can make (model files and helpers), run through the callers of the plug-in
+// stand-ins and of the project's own added classes.
 public class CallsTests : IDisposable
 {
 	public CallsTests() { Host.Reset(); }
@@ -29,7 +29,7 @@ public class CallsTests : IDisposable
 		return run;
 	}
 
-	// ---- job 24: model files ----
+	// ---- model files ----
 
 	// A text model of that version: a root, two parts (Part1 with one triangle; from version 1 on, Part2 clones its mesh),
 	// and under the scaled Part2 a Part3 turned by 90 degrees about x.
@@ -151,7 +151,7 @@ public class CallsTests : IDisposable
 		}
 	}
 
-	// ---- job 25: helpers offered to callers ----
+	// ---- helpers offered to callers ----
 
 	[Fact]
 	public void Helpers_XmlNodePathLookup()
@@ -398,7 +398,7 @@ public class CallsTests : IDisposable
 		Assert.Equal("Legacy", menu.txtMenuText.text);
 	}
 
-	// ---- issue 3: the plug-in stand-ins through their callers ----
+	// ---- the plug-in stand-ins through their callers ----
 
 	[Fact]
 	public void Plugins_CatalogueAndCredentialsJsonReachDataModule()
@@ -471,7 +471,7 @@ public class CallsTests : IDisposable
 		}
 	}
 
-	// ---- issue 4: the project's added classes through their callers, and the three mends ----
+	// ---- the project's added classes through their callers ----
 
 	[Fact]
 	public void ProjectClasses_RunThroughTheirCallers()
@@ -525,7 +525,7 @@ public class CallsTests : IDisposable
 	[Theory]
 	[InlineData(0, false)]
 	[InlineData(2, true)]
-	public void Mends_ViewerLightOffInMatCapOnInPbr(int shaderLevel, bool light)
+	public void Viewer_LightOffInMatCapOnInPbr(int shaderLevel, bool light)
 	{
 		using (CatalogServer server = new CatalogServer())
 		using (PlayerRun run = Run(server, ("ShaderLevel", shaderLevel)))
@@ -537,7 +537,7 @@ public class CallsTests : IDisposable
 	}
 
 	[Fact]
-	public void Mends_SearchByUserDefinedPropertyFindsItsParts()
+	public void Viewer_SearchByUserDefinedPropertyFindsItsParts()
 	{
 		using (CatalogServer server = new CatalogServer())
 		using (PlayerRun run = Run(server))
@@ -555,7 +555,7 @@ public class CallsTests : IDisposable
 	}
 
 	[Fact]
-	public void Mends_DownloadedVersion3ModelOpensAfterRestart()
+	public void Menu_DownloadedVersion3ModelOpensAfterRestart()
 	{
 		using (CatalogServer server = new CatalogServer())
 		using (PlayerRun run = Run(server))

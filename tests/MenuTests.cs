@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using static PlayerOutput;
 
-// The catalogue menu (scene 0), jobs 1-12, run through the player against the server stand-in, and the rules they
+// The catalogue menu (scene 0), run through the player against the server stand-in, and the rules they
 // rest on: the catalogue JSON and menu.xml in DataModule, the start options, DownloadManagerEx's queue, MenuTree.
 public class MenuTests
 {
@@ -74,7 +74,7 @@ public class MenuTests
 		return File.ReadAllText(Path.Combine(server.Folder, "company", "demo", "catalog.json"));
 	}
 
-	// Job 1: captions in the system language, the cloud catalogue of the saved login and the local one, thumbnails.
+	// Captions in the system language, the cloud catalogue of the saved login and the local one, thumbnails.
 	[Fact]
 	public void Start_ShowsCloudAndLocalCatalogue()
 	{
@@ -94,7 +94,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 1: no online data (login refused, local data present), and no data at all (no server, nothing local).
+	// No online data (login refused, local data present), and no data at all (no server, nothing local).
 	[Theory]
 	[InlineData(true, "No online data available. Please check your online connection and the current credentials!")]
 	[InlineData(false, "Failed to load offline and online data!\\nPlease check your internet connection and restart the application!")]
@@ -112,7 +112,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 2: toolkit mode shows Upload, Projectname filters the local entries, DirectLoad opens the viewer at once.
+	// Toolkit mode shows Upload, Projectname filters the local entries, DirectLoad opens the viewer at once.
 	[Fact]
 	public void StartOptions()
 	{
@@ -163,7 +163,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 3: open a folder, select a model (its picture and name), Back to the grid and up, Home.
+	// Open a folder, select a model (its picture and name), Back to the grid and up, Home.
 	[Fact]
 	public void Browse()
 	{
@@ -192,7 +192,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 4: the dialog shows the saved login; a wrong password is saved and told, and no address carries it; a valid
+	// The dialog shows the saved login; a wrong password is saved and told, and no address carries it; a valid
 	// admin login reloads with its catalogue; Cancel keeps the saved values; Demo saves the demo login (the run ends
 	// before its reload).
 	[Fact]
@@ -237,7 +237,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 5: each option is kept in the settings and read at the next start; OK applies the resolution; Clear cache
+	// Each option is kept in the settings and read at the next start; OK applies the resolution; Clear cache
 	// empties the download cache and reloads the menu.
 	[Fact]
 	public void Options()
@@ -267,7 +267,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 6: folders.txt, info.xml and 000.gz of each folder, documents.xml and its PDF, the thumbnail; the model is
+	// folders.txt, info.xml and 000.gz of each folder, documents.xml and its PDF, the thumbnail; the model is
 	// listed under Local and in menu.xml.
 	[Fact]
 	public void DownloadCloudModel()
@@ -294,7 +294,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 7: a local model opens from its files, a cloud one from the server.
+	// A local model opens from its files, a cloud one from the server.
 	[Fact]
 	public void ViewModel()
 	{
@@ -317,7 +317,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 8: a local model goes after a confirmation (Cancel keeps it), with its files and its menu.xml entry, the
+	// A local model goes after a confirmation (Cancel keeps it), with its files and its menu.xml entry, the
 	// other entries written back as they were; a cloud model can be removed only as admin, by the server.
 	[Fact]
 	public void Delete()
@@ -356,7 +356,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 9: in toolkit mode an admin uploads a local toolkit model: every file of it and folders.txt reach the
+	// In toolkit mode an admin uploads a local toolkit model: every file of it and folders.txt reach the
 	// server, the model is published and listed under Cloud. A local model that is no toolkit model cannot go up.
 	[Fact]
 	public void UploadToolkitModel()
@@ -381,7 +381,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 10: an admin copies the web viewer address of a cloud model; others have no copy button.
+	// An admin copies the web viewer address of a cloud model; others have no copy button.
 	[Theory]
 	[InlineData("Admin", "admin", true)]
 	[InlineData("Demo", "demo", false)]
@@ -401,7 +401,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 11: Exit ends the run; what follows is not read.
+	// Exit ends the run; what follows is not read.
 	[Fact]
 	public void Exit()
 	{
@@ -413,7 +413,7 @@ public class MenuTests
 		}
 	}
 
-	// Job 12: a new resolution lays the menu out anew, keeping the shown items.
+	// A new resolution lays the menu out anew, keeping the shown items.
 	[Fact]
 	public void ResolutionChangeLaysOutAnew()
 	{

@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using Xunit;
 using static PlayerOutput;
 
-// The model viewer (scene 1), jobs 13-23, run through the player against the server stand-in.
+// The model viewer (scene 1), run through the player against the server stand-in.
 public class ViewerTests
 {
 	const string Rows = "Canvas/Main/List/ScrollView/Viewport/Content/";
@@ -85,7 +85,7 @@ public class ViewerTests
 		return Path.Combine(server.Folder, "company", "demo", model, file);
 	}
 
-	// Job 13: info.xml, 000.gz gzipped or raw, documents.xml; version 3 reads its info from inside 000.gz.
+	// info.xml, 000.gz gzipped or raw, documents.xml; version 3 reads its info from inside 000.gz.
 	[Theory]
 	[InlineData("Gear Unit", "GearUnit", false, "Gear Unit GU-100", "Housing|Shaft Assembly|Ball Bearing 6204")]
 	[InlineData("Gear Unit", "GearUnit", true, "Gear Unit GU-100", "Housing|Shaft Assembly|Ball Bearing 6204")]
@@ -121,7 +121,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 14: select in the list or by double-clicking in 3D (mesh collision, or the octree set in the options).
+	// Select in the list or by double-clicking in 3D (mesh collision, or the octree set in the options).
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -157,7 +157,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 15: hide and show one part with its toggle, or all with a double click on the model name.
+	// Hide and show one part with its toggle, or all with a double click on the model name.
 	[Fact]
 	public void HideAndShowParts()
 	{
@@ -173,7 +173,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 16: into a sub-assembly, up, through the navigation tree, back to the main folder.
+	// Into a sub-assembly, up, through the navigation tree, back to the main folder.
 	[Fact]
 	public void Navigate()
 	{
@@ -194,7 +194,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 17: search online by description or order number: the tree item is marked, the matching part blinks after loading.
+	// Search online by description or order number: the tree item is marked, the matching part blinks after loading.
 	[Theory]
 	[InlineData(0, "BEARING")]
 	[InlineData(1, "6204")]
@@ -248,7 +248,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 18: the documents list, a PDF with its page count and size, next and previous page, zoom, close.
+	// The documents list, a PDF with its page count and size, next and previous page, zoom, close.
 	[Fact]
 	public void Documents()
 	{
@@ -297,7 +297,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 19: add the buy part twice, change the amount, order with the sender's mail address the model requires.
+	// Add the buy part twice, change the amount, order with the sender's mail address the model requires.
 	[Fact]
 	public void ShoppingCart()
 	{
@@ -351,7 +351,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 20: rotate with the mouse, zoom with the wheel, explode with shift and the wheel, a zoom box, centre on the
+	// Rotate with the mouse, zoom with the wheel, explode with shift and the wheel, a zoom box, centre on the
 	// part, on the model.
 	[Fact]
 	public void Camera()
@@ -393,7 +393,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 21, with the DirectLoad start option: render mode normal and transparent, the list and the properties on and off.
+	// With the DirectLoad start option: render mode normal and transparent, the list and the properties on and off.
 	[Fact]
 	public void RenderModeListAndProperties()
 	{
@@ -417,7 +417,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 22: pressing and holding shows version, device, draw calls, vertices, triangles and frames per second.
+	// Pressing and holding shows version, device, draw calls, vertices, triangles and frames per second.
 	[Fact]
 	public void InfoOverlay()
 	{
@@ -435,7 +435,7 @@ public class ViewerTests
 		}
 	}
 
-	// Job 23: a message box closes with OK; Home goes back to the menu.
+	// A message box closes with OK; Home goes back to the menu.
 	[Fact]
 	public void MessageBoxAndHome()
 	{
